@@ -1,0 +1,10 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace PrireDor.Models.Table
+{
+	public class parkextension
+	{
+		[Key]
+		public int fkiddn { get; set; }
+	}
+}

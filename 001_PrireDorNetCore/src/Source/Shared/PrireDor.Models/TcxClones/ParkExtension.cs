@@ -1,0 +1,30 @@
+using System;
+
+namespace PrireDor.Models.TcxClones
+{
+    [Serializable]
+    public class ParkExtension : DN
+    {
+        public ParkExtension():base()
+        {
+            
+        }
+        public ParkExtension(DN baseObject)
+        {
+            AddressNumberOrData0 = baseObject.AddressNumberOrData0;
+            AddressNumberOrData1 = baseObject.AddressNumberOrData1;
+            AddressNumberOrData2 = baseObject.AddressNumberOrData2;
+            AddressNumberOrData3 = baseObject.AddressNumberOrData3;
+            AddressNumberOrData4 = baseObject.AddressNumberOrData4;
+            AddressNumberOrData5 = baseObject.AddressNumberOrData5;
+            AddressNumberOrData6 = baseObject.AddressNumberOrData6;
+            AddressNumberOrData7 = baseObject.AddressNumberOrData7;
+            AddressNumberOrData8 = baseObject.AddressNumberOrData8;
+            GroupMembers = baseObject.GroupMembers;
+            Groups = baseObject.Groups;
+            IsRegistered = baseObject.IsRegistered;
+            Number = baseObject.Number;
+            VoiceMailBox = baseObject.VoiceMailBox;
+        }
+    }
+}

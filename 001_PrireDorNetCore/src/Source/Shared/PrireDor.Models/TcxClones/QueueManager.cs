@@ -1,0 +1,11 @@
+using System;
+
+namespace PrireDor.Models.TcxClones
+{
+    [Serializable]
+    public class QueueManager
+    {
+        public DN DN { get; set; }
+        public Queue Queue { get; set; }
+    }
+}

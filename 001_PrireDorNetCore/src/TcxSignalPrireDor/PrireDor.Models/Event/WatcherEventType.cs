@@ -1,0 +1,10 @@
+namespace PrireDor.Models.Event
+{
+    public enum WatcherEventType
+    {        
+        Created,
+        Deleted,
+        Changed,
+        Unlocked,
+    }
+}

@@ -1,0 +1,40 @@
+namespace PrireDor.Models.Event
+{
+    public enum HubClientMethodName
+    {
+        ReceiveAllEvent,
+        ReceiveTcxInsertEvent,
+        ReceiveTcxUpdateEvent,
+        ReceiveTcxDeleteEvent,
+        ReceiveConnectionInsertEvent,
+        ReceiveConnectionUpdateEvent,
+        ReceiveConnectionDeleteEvent,
+        ReceiveDnInsertEvent,
+        ReceiveDnUpdateEvent,
+        ReceiveDnDeleteEvent,
+        ReceiveFwdProfileInsertEvent,
+        ReceiveFwdProfileUpdateEvent,
+        ReceiveFwdProfileDeleteEvent,
+        ReceiveGroupInsertEvent,
+        ReceiveGroupUpdateEvent,
+        ReceiveGroupDeleteEvent,
+        ReceiveParameterInsertEvent,
+        ReceiveParameterUpdateEvent,
+        ReceiveParameterDeleteEvent,
+        ReceiveRegistrationInsertEvent,
+        ReceiveRegistrationUpdateEvent,
+        ReceiveRegistrationDeleteEvent,
+        ReceiveOutboundRuleInsertEvent,
+        ReceiveOutboundRuleUpdateEvent,
+        ReceiveOutboundRuleDeleteEvent,
+        ReceiveCdrEvent,
+        ReceiveVoicemailEvent,
+        ReceiveRecordingEvent,
+        ReceivePresenceUpdateEvent,
+        ReceiveQueueLoginStatusUpdateEvent,
+        ReceiveRingGroupMemberStatusUpdateEvent,
+        ReceiveTransactionInsertEvent,
+        ReceiveTransactionUpdateEvent,
+        ReceiveTransactionDeleteEvent
+    }
+}

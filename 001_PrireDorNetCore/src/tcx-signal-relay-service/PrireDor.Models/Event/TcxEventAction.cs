@@ -1,0 +1,9 @@
+namespace PrireDor.Models.Event
+{
+    public enum TcxEventAction
+    {
+        INSERT,
+        UPDATE,
+        DELETE
+    }
+}

@@ -1,0 +1,10 @@
+namespace PrireDor.Data
+{
+    public enum WatcherEventType
+    {
+        Created,
+        Deleted,
+        Changed,
+        Unlocked,
+    }
+}

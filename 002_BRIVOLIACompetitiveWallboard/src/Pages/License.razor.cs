@@ -1,0 +1,130 @@
+using Blazored.SessionStorage;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Authorization;
+using Microsoft.AspNetCore.Components.Forms;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.SignalR;
+using Microsoft.AspNetCore.SignalR.Client;
+using System;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Threading.Tasks;
+using Timer = System.Timers.Timer;
+using _BRIVOLIA_Competitive_Wallboard.Data;
+using MySqlConnector;
+using Microsoft.Data.SqlClient;
+using System.Runtime.CompilerServices;
+
+namespace _BRIVOLIA_Competitive_Wallboard.Pages
+{
+    public partial class License : ComponentBase
+    {
+        protected LicenseModel licenseModel = new();
+
+        private string reg_text = string.Empty;
+
+        private string key = string.Empty;
+        private string licenses = string.Empty;
+        private string vtProduct = string.Empty;
+        private string vtScString = string.Empty;
+        private string activation = string.Empty;
+        private string tcxProduct = string.Empty;
+        private string tcxScString = string.Empty;
+        private string expire = string.Empty;
+        private string expireColor = "bgColorGreen";
+        private string pillColor = "bgColorGreen";
+        private string popupColor = "bgColorBlue";
+        private string errors = string.Empty;
+
+        [Inject] private NavigationManager NavigationManager { get; set; } = null!;
+
+        private int reg_state = 0;
+
+        private int vtSc = 0;
+        private int tcxSc = 0;
+
+        [Inject] private _BRIVOLIA_Competitive_Wallboard.Settings.IUserSettings _mysettings { get; set; } = null!;
+
+        protected override async Task OnInitializedAsync()
+        {
+            try
+            {
+                await ReadSettings();
+            }
+            catch (Exception) { }
+        }
+
+        private async Task HandleValidSubmit()
+        {
+            try
+            {
+                reg_state = 1;
+                reg_text = "Registering...";
+                StateHasChanged();
+
+                StateHasChanged();
+
+            }
+            catch (Exception) { }
+        }
+
+        public void UpdateLicenseInMySettings()
+        {
+            try
+            {
+                _mysettings.Key = licenseModel.Key.Trim();
+                _mysettings.CustomerName = licenseModel.CustName.Trim();
+                _mysettings.ContactName = licenseModel.ContactName.Trim();
+                _mysettings.Address1 = licenseModel.Address1.Trim();
+                _mysettings.Address2 = licenseModel.Address2.Trim();
+                _mysettings.Address3 = licenseModel.Address3.Trim();
+                _mysettings.City = licenseModel.City.Trim();
+                _mysettings.State = licenseModel.State.Trim();
+                _mysettings.ZipCode = licenseModel.ZipCode.Trim();
+                _mysettings.Country = licenseModel.Country.Trim();
+                _mysettings.Phone = licenseModel.Phone.Trim();
+                _mysettings.Email = licenseModel.Email.Trim();
+                _mysettings.Reseller = licenseModel.Reseller.Trim();
+            }
+            catch (Exception) { }
+        }
+
+        public async Task ReadSettings()
+        {
+            try
+            {
+                licenseModel.Key = _mysettings.Key;
+                key = _mysettings.Key;
+                licenseModel.CustName = _mysettings.CustomerName;
+                licenseModel.ContactName = _mysettings.ContactName;
+                licenseModel.Address1 = _mysettings.Address1;
+                licenseModel.Address2 = _mysettings.Address2;
+                licenseModel.Address3 = _mysettings.Address3;
+                licenseModel.City = _mysettings.City;
+                licenseModel.State = _mysettings.State;
+                licenseModel.ZipCode = _mysettings.ZipCode;
+                licenseModel.Country = _mysettings.Country;
+                licenseModel.Phone = _mysettings.Phone;
+                licenseModel.Email = _mysettings.Email;
+                licenseModel.Reseller = _mysettings.Reseller;
+
+                tcxProduct = _mysettings.TCXProduct;
+                pillColor = _mysettings.PillColor;
+                licenses = _mysettings.Licenses;
+                activation = _mysettings.ActiveDate;
+                expire = _mysettings.ExpireDate;
+                tcxScString = _mysettings.TCXScString;
+                expireColor = _mysettings.ExpireColor;
+
+                vtProduct = _mysettings.VTProduct;
+                vtScString = _mysettings.VTScString;
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+
+    }
+}

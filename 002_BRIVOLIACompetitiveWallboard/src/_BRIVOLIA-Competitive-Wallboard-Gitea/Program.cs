@@ -1,0 +1,195 @@
+using DevExpress.Blazor;
+using Microsoft.AspNetCore.ResponseCompression;
+using Serilog;
+using _BRIVOLIA_Competitive_Wallboard.Data;
+using _BRIVOLIA_Competitive_Wallboard.Handlers;
+using Microsoft.AspNetCore.SignalR;
+using _BRIVOLIA_Competitive_Wallboard.Settings;
+using _BRIVOLIA_Competitive_Wallboard.Quartz;
+using _BRIVOLIA_Competitive_Wallboard.Hubs;
+using MudBlazor.Services;
+using _BRIVOLIA_Competitive_Wallboard.Security;
+using Microsoft.AspNetCore.Antiforgery;
+using Microsoft.AspNetCore.Authentication.Cookies;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components.Authorization;
+using System.Reflection;
+
+namespace _BRIVOLIA_Competitive_Wallboard
+{
+
+    public class Program
+    {
+
+		#region Added
+        private static readonly Assembly LanvoLix_Ami = typeof(LanvoLix.SocketAmi).Assembly;
+		private static readonly Assembly LanvoLix_Ami2 = typeof(LanvoLix.AmiCommand.Action.Action).Assembly;
+		#endregion Added
+
+		static void Main(string[] args)
+        {
+			var builder = WebApplication.CreateBuilder(args);
+
+			builder.WebHost.ConfigureKestrel(serverOptions =>
+			{
+				serverOptions.Limits.MaxRequestBodySize = 100 * 1024 * 1024;
+			});
+			
+            // Custom DB Logging
+            int intIsLoggingOn = 0;
+            string strLogging;
+            try
+            {
+                using (DBContext dbContext = new DBContext())
+                {
+                    var vOptionData = dbContext.settingsoptions.Where(r => r.NAME == "DBLogger").FirstOrDefault();
+                    if (vOptionData != null)
+                    {
+                      strLogging = vOptionData.Value ?? "0";
+                      intIsLoggingOn = Convert.ToInt32(strLogging);
+                    }
+                }
+
+            }
+            catch { }
+
+            if (intIsLoggingOn == 0)
+            {
+                var sqlServerSinkOptions = new Serilog.Sinks.MSSqlServer.SinkOptions
+                {
+                    TableName = "Logging"
+                };
+
+                var logger = new LoggerConfiguration()
+                                .WriteTo.MSSqlServer(builder.Configuration.GetConnectionString("ConnectionString"),
+                                                 sinkOptions: sqlServerSinkOptions).CreateLogger();
+
+                builder.Services.AddSerilog(logger, dispose: true);
+            }
+
+
+            _ = Task.Run(async () => await DatabaseHelpers.InitGlobalXConfigData()); //Init Global XConfig
+
+
+			builder.Services.AddSingleton<WallBoardRelay>(services =>
+            {
+                ServerWallBoardRelay? relay = new ServerWallBoardRelay(services.GetService<ILogger>()!);
+                if (relay.SetupRelay())
+                {
+                        relay.Connect();
+                }
+                else
+                    Log.Error($"\n*************************************\nERROR - WALLBOARD RELAY CAN NOT START\nDATABASE NOT SETUP OR CONNECTION TO DATABASE FAILED!!\n*************************************");
+
+                return relay;
+
+            });
+
+
+			#region Added
+			builder.Services.AddScoped<IAntiforgeryHandler, IgnoreCrossSiteAntiforgeryHandler>(s =>
+				 new IgnoreCrossSiteAntiforgeryHandler());
+			#endregion Added
+			
+			
+			#region Added
+			builder.Services.AddRazorPages(options => {
+			options.Conventions.AddPageRoute("/MainDefault", "/{id?}");
+			});
+
+			builder.Services.AddAntiforgery();
+
+			using (DBContext dbContext = new DBContext())
+			{
+				builder.Services.AddSingleton(dbContext.GetGlobalSettings().Result);
+			}
+
+
+			builder.Services.AddAuthentication(CookieAuthenticationDefaults.AuthenticationScheme)
+			.AddCookie(options =>
+			{
+				options.ExpireTimeSpan = TimeSpan.FromMinutes(15);
+				options.LoginPath = "/login";
+				options.AccessDeniedPath = "/access-denied";
+				options.SlidingExpiration = true;
+			});
+			
+			builder.Services.AddAuthorization(options =>
+			{
+				options.FallbackPolicy = new AuthorizationPolicyBuilder()
+				.RequireAuthenticatedUser()
+				.Build();
+			});
+			#endregion Added
+			
+            builder.Services.AddCascadingAuthenticationState();
+            builder.Services.AddHttpContextAccessor();
+            builder.Services.AddDxBlazorComponents(options =>
+            {
+                options.UseMemoryCache = false;
+            });
+            builder.Services.AddMudServices();
+            builder.Services.AddServerSideBlazor(opts =>
+            {
+                opts.DetailedErrors = true;
+				opts.MaxBufferedUnacknowledgedRenderBatches = 500;
+				opts.JSInteropDefaultCallTimeout = TimeSpan.FromSeconds(1000);
+				opts.DisconnectedCircuitMaxRetained = 500;
+				opts.DisconnectedCircuitRetentionPeriod = TimeSpan.FromMinutes(200);
+            }).AddHubOptions(options => {
+				options.ClientTimeoutInterval = TimeSpan.FromSeconds(1000);
+				options.HandshakeTimeout = TimeSpan.FromSeconds(1000);
+				options.MaximumParallelInvocationsPerClient = 500;
+                options.EnableDetailedErrors = true;
+            });
+
+			#region Added
+			// WebSocket compression to reduce bandwidth usage; UseResponseCompression is applied in the middleware below.
+			builder.Services.AddResponseCompression(options =>
+			{
+				options.EnableForHttps = true;
+			});
+			#endregion Added
+
+			builder.Services.AddTransient<ResponseCompressionMiddleware>();
+
+            builder.Services.AddHostedService<QuartzHostedService>();
+            builder.Services.AddSingleton<IQuartzJobFactory, QuartzHostedService>();
+          
+            builder.Services.AddDbContext<DBContext>();
+            builder.Services.AddScoped<IUserSettings, MySettings>();
+            builder.Services.AddSingleton<DashboardHub>();
+
+            var app = builder.Build();
+
+            // Configure the HTTP request pipeline.
+            if (!app.Environment.IsDevelopment())
+            {
+				app.UseHttpsRedirection();
+				app.UseExceptionHandler("/Error", createScopeForErrors: true);
+				// The default HSTS value is 30 days. You may want to change this for production scenarios, see https://aka.ms/aspnetcore-hsts.
+				app.UseHsts();
+            }
+
+			#region Added
+			app.UseResponseCompression();
+			#endregion Added
+
+            app.UseStaticFiles();
+            app.UseRouting();
+
+            app.MapBlazorHub();
+
+			#region Added
+			app.UseAntiforgery();
+			app.MapControllers();
+			app.UseAuthentication();
+			app.UseAuthorization();
+			app.MapRazorPages();
+			#endregion Added
+
+            app.MapFallbackToPage("/MainDefault");
+            app.Run();
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace LanvoLix.Common.Utils
+{
+    public enum ParseBooleanDefault
+    {
+        True,
+        False
+    }
+}
