@@ -12,7 +12,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Json;
 using System.Threading.Tasks;
-using LanvoLix.Licensing;
 
 namespace PrireDor.Shared
 {

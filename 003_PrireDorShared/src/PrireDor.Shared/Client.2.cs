@@ -12,7 +12,6 @@ using Newtonsoft.Json;
 using PrireDor.Models;
 using PrireDor.Models.DTO;
 using PrireDor.Models.Table;
-using PrireDor.Models.ViewModel;
 using Serilog;
 
 namespace PrireDor.Shared

@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.SignalR.Client;
 using Newtonsoft.Json;
 using PrireDor.Models;
-using PrireDor.Models.Static;
 using PrireDor.Models.TcxClones;
 using Serilog;
 using System.Net.Http;
@@ -12,7 +11,5 @@ namespace PrireDor.Shared
 {
     public partial class Client
     {
-        Serilog.ILogger _log;
-        public static HttpClient restClient;
     }
 }

@@ -20,6 +20,7 @@ using System.Security.Cryptography;
 using PrireDor.Models.TcxClones;
 using LanvoLix.Common;
 using LanvoLix.Licensing;
+using Task = System.Threading.Tasks.Task;
 
 namespace PrireDor.Shared
 {

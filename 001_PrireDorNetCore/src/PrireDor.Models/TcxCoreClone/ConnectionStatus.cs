@@ -32,6 +32,10 @@ namespace PrireDor.Models.TcxClones
 		/// <summary>
 		/// The part is on hold
 		/// </summary>
-		Held = 5
+		Held = 5,
+		/// <summary>
+		/// No filtering by status, on every node
+		/// </summary>
+		Everywhere = 6
     }
 }

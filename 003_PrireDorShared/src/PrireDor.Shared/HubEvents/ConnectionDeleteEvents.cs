@@ -32,7 +32,7 @@ namespace PrireDor.Shared
         public async Task ConnectToHub()
         {
 
-            connection.On<ConnectionEventArgs>(HubClientMethodName.ConnectionDeleteEvent.ToString(), (args) =>
+            connection.On<ConnectionEventArgs>(HubClientMethodName.ReceiveConnectionDeleteEvent.ToString(), (args) =>
             {
                 RaiseEvent(args);
             });

@@ -32,7 +32,7 @@ namespace PrireDor.Shared
         public async Task ConnectToHub()
         {
 
-            connection.On<ConnectionEventArgs>(HubClientMethodName.ConnectionInsertEvent.ToString(), (args) =>
+            connection.On<ConnectionEventArgs>(HubClientMethodName.ReceiveConnectionInsertEvent.ToString(), (args) =>
             {
                 RaiseEvent(args);
             });

@@ -30,7 +30,7 @@ namespace PrireDor.Shared
         public async Task ConnectToHub()
         {
 
-            connection.On<ConnectionEventArgs>(HubClientMethodName.ConnectionUpdateEvent.ToString(), (args) =>
+            connection.On<ConnectionEventArgs>(HubClientMethodName.ReceiveConnectionUpdateEvent.ToString(), (args) =>
             {
                 RaiseEvent(args);
             });

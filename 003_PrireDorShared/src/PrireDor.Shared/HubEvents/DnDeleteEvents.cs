@@ -30,7 +30,7 @@ namespace PrireDor.Shared
         public async Task ConnectToHub()
         {
 
-            connection.On<DnEventArgs>(HubClientMethodName.DnDeleteEvent.ToString(), (args) =>
+            connection.On<DnEventArgs>(HubClientMethodName.ReceiveDnDeleteEvent.ToString(), (args) =>
             {
                 RaiseEvent(args);
             });

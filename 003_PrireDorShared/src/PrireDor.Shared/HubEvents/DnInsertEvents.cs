@@ -30,7 +30,7 @@ namespace PrireDor.Shared
         public async Task ConnectToHub()
         {
 
-            connection.On<DnEventArgs>(HubClientMethodName.DnInsertEvent.ToString(), (args) =>
+            connection.On<DnEventArgs>(HubClientMethodName.ReceiveDnInsertEvent.ToString(), (args) =>
             {
                 RaiseEvent(args);
             });

@@ -3,7 +3,7 @@ using System.ComponentModel.DataAnnotations;
 
 namespace PrireDor.Models.Table
 {
-	public class extension
+	public class @extension
 	{
 		[Key]
 		public int fkiddn { get; set; }

@@ -26,7 +26,7 @@ namespace LanvoLix.Common.Extensions
                     sb.Append(parts[3].Split(new char[] { '=' })[1].PadLeft(2, '0') + ":");
                     sb.Append(parts[4].Split(new char[] { '=' })[1].PadLeft(2, '0') + ":");
                     sb.Append(parts[5].Split(new char[] { '=' })[1].PadLeft(2, '0') + ".");
-                    sb.Append(parts[6].Split(new char[] { '=' })[1]);
+                    sb.Append(parts[6].Split(new char[] { '=' })[1].PadLeft(3, '0'));
                     created = DateTime.Parse(sb.ToString());
                 }
             }

@@ -29,7 +29,7 @@ namespace PrireDor.Shared
 
         public async Task ConnectToHub()
         {
-            connection.On<CdrEventArgs>(HubClientMethodName.CdrEvent.ToString(), (args) =>
+            connection.On<CdrEventArgs>(HubClientMethodName.ReceiveCdrEvent.ToString(), (args) =>
             {
                 RaiseEvent(args);
             });

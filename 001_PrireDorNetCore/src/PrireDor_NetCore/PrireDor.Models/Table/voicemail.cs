@@ -1,0 +1,18 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace PrireDor.Models.Table
+{
+	public class voicemail
+	{
+		[Key]
+		public int idvoicemail { get; set; }
+		public string dn { get; set; }
+		public string caller { get; set; }
+		public string callername { get; set; }
+		public string filename { get; set; }
+		public int duration { get; set; }
+		public DateTimeOffset created { get; set; }
+		public bool heard { get; set; }
+	}
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace PrireDor.Models.TcxClones
+{
+    [Serializable]
+    public class DNProperty
+    {
+        public string Description { get; set; }
+        public string Name { get; set; }
+        public PropertyType Type { get; set; }
+        public string Value { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace LanvoLix.Licensing
+{
+    public class KnowledgeBase
+    {
+    }
+}
