@@ -9,7 +9,7 @@ using Microsoft.JSInterop;
 using PrireDor.Models.TcxClones;
 using Serilog;
 using LanvoLix.Common;
-using static _BRIVOLIA_Competitive_Wallboard.WallboardServiceLibrary;
+using static _BRIVOLIA_Competitive_Wallboard.Services.WallboardServiceLibrary;
 using System;
 using DevExpress.Blazor;
 using _BRIVOLIA_Competitive_Wallboard.Settings;

@@ -323,7 +323,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
         [Inject]
         private IJSRuntime JsRuntime { get; set; }
         [Inject]
-        private Settings.IUserSettings _mySettings { get; set; }
+        private _BRIVOLIA_Competitive_Wallboard.Settings.IUserSettings _mySettings { get; set; }
         [Inject]
         private NavigationManager NavigationManager { get; set; }
 

@@ -19,7 +19,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
         private Services.IDataAccess _dataAccess { get; set; }
 
         [Inject]
-        private Settings.IUserSettings _mysettings { get; set; }
+        private _BRIVOLIA_Competitive_Wallboard.Settings.IUserSettings _mysettings { get; set; }
 
         [Inject]
         private IJSRuntime JsRuntime { get; set; }

@@ -25,7 +25,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
 {
     [Layout(typeof(Shared.MainLayout))]
     [Route("/AgentStatus")]
-    public partial class AgentStatus
+    public partial class AgentStatus : ComponentBase
     {
         private readonly Serilog.ILogger _log = Serilog.Log.ForContext<AgentStatus>();
 
