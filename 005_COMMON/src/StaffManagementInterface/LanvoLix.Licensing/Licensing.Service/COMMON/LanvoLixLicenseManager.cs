@@ -57,6 +57,11 @@ namespace LanvoLix.Licensing
         }
         #endregion
 
+        /// <summary>
+        /// Address that the primary interface is found by (a UDP connect sends nothing); a setting may point it elsewhere.
+        /// </summary>
+        public static string RouteProbeAddress { get; set; } = "8.8.8.8";
+
         public static LocalNicProperties GetLocalNicProperties()
         {
             string ipAddress = string.Empty;
@@ -67,7 +72,7 @@ namespace LanvoLix.Licensing
             {
                 using (Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.IP))
                 {
-                    socket.Connect("8.8.8.8", 65530);
+                    socket.Connect(RouteProbeAddress, 65530);
                     IPEndPoint endPoint = socket.LocalEndPoint as IPEndPoint;
                     if (endPoint == null)
                         throw new InvalidOperationException(string.Format("Error occurred casting {0} to IPEndPoint", socket.LocalEndPoint));

@@ -11,11 +11,10 @@ namespace LanvoLix.Licensing
     {
         private static HttpClient restClient = new HttpClient();
 
-        public static void Init()
+        public static void Init(string keyMgrURL = "http://keymanager.example:82/api/")
         {
             try
             {
-                var keyMgrURL = "http://keymanager.example:82/api/";
                 restClient.BaseAddress = new Uri(keyMgrURL);
                 restClient.DefaultRequestHeaders.Accept.Clear();
                 restClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));

@@ -1,0 +1,18 @@
+// Stand-in for the LanvoLix licence key manager (not available here). It reads the registration request the way the
+// key manager's clients write it and always refuses: the answer carries an error and never a licence.
+using LanvoLix.Licensing;
+
+var builder = WebApplication.CreateBuilder(args);
+var app = builder.Build();
+string key = app.Configuration["SharedKey"] ?? "REPLACE_WITH_KEY";
+
+app.MapGet("/api/registerlicense/{**request}", (string request) =>
+{
+    var registration = LanvoLixLicenseManager.DecryptLicenseRequest(Uri.UnescapeDataString(request), key);
+    string err = registration == null
+        ? "The registration request could not be read."
+        : $"Licence key '{registration.Key}' for {registration.VTProduct} is not registered with the key manager.";
+    return Results.Json(LanvoLixLicenseManager.EncryptLicenseResponse(new LicenseRegisterResponse { Key = registration?.Key, Err = err }, key));
+});
+
+app.Run();
