@@ -11,7 +11,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
 {
     public partial class DataAccess : IDataAccess
     {
-        private async Task UpdateQueueAgents(Queue queueInfo, SqlConnection connection)
+        public async Task UpdateQueueAgents(Queue queueInfo, SqlConnection connection)
         {
             var extensions = string.Empty;
             try
@@ -101,7 +101,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
             }
         }
 
-        private async Task UpdateQuotaWeek(string quotaWeek, string groupName, string extension)
+        public async Task UpdateQuotaWeek(string extension, string quotaWeek, string groupName)
         {
             try
             {

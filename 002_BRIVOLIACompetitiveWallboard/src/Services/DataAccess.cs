@@ -509,65 +509,6 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
             return StatusDictionary;
         }
 
-        public async void UpdateAgentCustomStatus()
-        {
-            try
-            {
-                SqlConnection dbConnection = new SqlConnection(_mySettings.ConnectionString);
-                try
-                {
-
-                    await dbConnection.OpenAsync();
-                    using (SqlCommand cmd = new SqlCommand("UPDATE [Agent] SET [CustomStatus] = d.Presence FROM [Agent] a INNER JOIN [dbo].[AgentPresenceStatus]AS d ON a.Extension = d.Extension;", dbConnection))
-                    {
-
-
-                        cmd.ExecuteNonQuery();
-                    }
-
-                    using (SqlCommand cmd1 = new SqlCommand("UPDATE [CallLog] SET [AgentCustomStatus] = d.Presence,[IsFirsttimeAfterLogin]='False' FROM [CallLog] a INNER JOIN [dbo].[AgentPresenceStatus]AS d ON a.Extension = d.Extension;", dbConnection))
-                    {
-
-
-                        cmd1.ExecuteNonQuery();
-                    }
-
-                    using (SqlCommand cmd2 = new SqlCommand("UPDATE [CallLogHistory] SET [AgentCustomStatus] = d.Presence,[IsFirsttimeAfterLogin]='False' FROM [CallLogHistory] a INNER JOIN [dbo].[AgentPresenceStatus] AS d ON a.Extension = d.Extension;", dbConnection))
-                    {
-
-
-                        cmd2.ExecuteNonQuery();
-                    }
-                    using (SqlCommand cmd3 = new SqlCommand("UPDATE [CallLogHistoryDay] SET [AgentCustomStatus] = d.Presence FROM [CallLogHistoryDay] a INNER JOIN [dbo].[AgentPresenceStatus]AS d ON a.Extension = d.Extension;", dbConnection))
-                    {
-
-
-                        cmd3.ExecuteNonQuery();
-                    }
-
-                    using (SqlCommand cmd4 = new SqlCommand("UPDATE [CallLog_Day] SET [AgentCustomStatus] = d.Presence FROM [CallLog_Day] a INNER JOIN [dbo].[AgentPresenceStatus]AS d ON a.Extension = d.Extension;", dbConnection))
-                    {
-
-
-                        cmd4.ExecuteNonQuery();
-                    }
-                }
-                catch (Exception ex)
-                {
-                    _log.Error(ex.Message);
-                }
-                finally
-                {
-                    if (dbConnection.State == ConnectionState.Open)
-                        await dbConnection.CloseAsync();
-                }
-            }
-            catch (Exception EX)
-            {
-                _log.Error(EX.Message);
-            }
-
-        }
         /// <summary>
         /// Add/Update participated queue,queue related info of ongoing call
         /// </summary>

@@ -5,11 +5,8 @@ using DevExtreme.AspNet.Data.ResponseModel;
 using Microsoft.Data.SqlClient;
 using Microsoft.EntityFrameworkCore;
 using MudBlazor;
-using PrireDor.Data.TcxClones;
 using PrireDor.Models.TcxClones;
-using PrireDor.Shared.Configurations;
 using Serilog;
-using VoIPToys.Common.Models.Api;
 namespace _BRIVOLIA_Competitive_Wallboard.Services
 {
     public partial class DataAccess : IDataAccess
@@ -315,7 +312,7 @@ END";
             try
             {
                 var contextQueue = new QueueCallLogSummary();
-                using (SqlCommand command = new SqlCommand(QueueCallLogSummary.GetCountSql(queueInfo.number), connection))
+                using (SqlCommand command = new SqlCommand(QueueCallLogSummary.GetCountSql(queueInfo.Number), connection))
                 {
                     using (SqlDataReader reader = command.ExecuteReader())
                     {
@@ -340,9 +337,9 @@ END";
                 using (var cmd = new SqlCommand("UPDATE dbo.[QueueCallLogSummary] SET Name=@Name,Extension=@Extension,MissDayCount=@MissDayCount,AnsDayCount=@AnsDayCount,AbnDayCount=@AbnDayCount,TotalDayCount=@TotalDayCount,MissHourCount=@MissHourCount,AnsHourCount=@AnsHourCount,AbnHourCount=@AbnHourCount,TotalHourCount=@TotalHourCount,AnsDayPercentage=@AnsDayPercentage,AbnDayPercentage=@AbnDayPercentage,AnsHourPercentage=@AnsHourPercentage,AbnHourPercentage=@AbnHourPercentage WHERE QueueNumber=@QueueNumber", connection))
                 {
                     cmd.Parameters.Clear();
-                    cmd.Parameters.Add("@QueueNumber", System.Data.SqlDbType.NVarChar).Value = queueInfo.number;
-                    cmd.Parameters.Add("@Name", System.Data.SqlDbType.NVarChar).Value = queueInfo.name;
-                    cmd.Parameters.Add("@Extension", System.Data.SqlDbType.NVarChar).Value = queueInfo.number;
+                    cmd.Parameters.Add("@QueueNumber", System.Data.SqlDbType.NVarChar).Value = queueInfo.Number;
+                    cmd.Parameters.Add("@Name", System.Data.SqlDbType.NVarChar).Value = queueInfo.Name;
+                    cmd.Parameters.Add("@Extension", System.Data.SqlDbType.NVarChar).Value = queueInfo.Number;
                     cmd.Parameters.Add("@MissDayCount", System.Data.SqlDbType.Int).Value = contextQueue.MissDayCount;
                     cmd.Parameters.Add("@AnsDayCount", System.Data.SqlDbType.Int).Value = contextQueue.AnsDayCount;
                     cmd.Parameters.Add("@AbnDayCount", System.Data.SqlDbType.Int).Value = contextQueue.AbnDayCount;

@@ -1,7 +1,5 @@
 using _BRIVOLIA_Competitive_Wallboard.Data;
-using _BRIVOLIA_Competitive_Wallboard.Helper_Classes;
 using _BRIVOLIA_Competitive_Wallboard.Models;
-using _BRIVOLIA_Competitive_Wallboard.Models.QueueLog;
 using _BRIVOLIA_Competitive_Wallboard.Settings;
 using Microsoft.Data.SqlClient;
 using Serilog;
@@ -541,7 +539,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
         #endregion User Preferences Count 
 
         #region Reset Counters Daily/Weekly/Monthly Job
-        public async Task ModifyCounters(string type)
+        public async Task<bool> ModifyCounters(string type)
         {
             try
             {
@@ -576,7 +574,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
 
                             sqlCommand.CommandText = strquery;
                             sqlCommand.ExecuteNonQuery();
-
+                            return true;
                         }
 
                     }
@@ -598,6 +596,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
             {
                 _log.Error(ex.Message);
             }
+            return false;
         }
         #endregion Reset Counters Daily/Weekly/Monthly Job
 

@@ -1,4 +1,3 @@
-using _BRIVOLIA_Competitive_Wallboard.Arguments;
 using _BRIVOLIA_Competitive_Wallboard.Models;
 using _BRIVOLIA_Competitive_Wallboard.Settings;
 using Microsoft.Data.SqlClient;

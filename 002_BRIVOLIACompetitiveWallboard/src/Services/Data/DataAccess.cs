@@ -5,9 +5,7 @@ using System.Data;
 using System.Linq;
 using _BRIVOLIA_Competitive_Wallboard.Settings;
 using System.Threading.Tasks;
-using WallboardServiceLibrary;
-using WallboardServiceLibrary.Models;
-using static WallboardServiceLibrary.Enums;
+using static _BRIVOLIA_Competitive_Wallboard.Services.Enums;
 using Serilog;
 using PrireDor.Models.TcxClones;
 
@@ -247,106 +245,6 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
             }
 
 
-        }
-
-        /// <summary>
-        /// Adds the or update queue agent information.
-        /// </summary>
-        /// <param name="extensionNumber">The extension number.</param>
-        /// <param name="queueNumber">The queue number.</param>
-        /// <param name="isLoggedIN">if set to <c>true</c> [is logged in].</param>
-        public async void AddORUpdateQueueAgentInfo(string extension, string queueNumber, bool isLoggedIN, string queueName, Int32 departmentId, string departmentName)
-        {
-            DataTable dt = new DataTable();
-            try
-            {
-                using (SqlConnection connection = new SqlConnection(_mySettings.ConnectionString))
-                {
-                    try
-                    {
-                        const string query = @" IF EXISTS
-                            (   SELECT * 
-                                FROM QueueAgents 
-                                WHERE Extension = @Extension AND QueueNumber = @QueueNumber
-                            ) 
-                            BEGIN 
-                                UPDATE QueueAgents 
-                                SET IsLoggedIN = @IsLoggedIN,  LastUpdated = @LastUpdated, DepartmentId = @DepartmentId, DepartmentName = @DepartmentName 
-                                WHERE Extension = @Extension AND QueueNumber = @QueueNumber 
-                            END 
-                            ELSE 
-                            BEGIN 
-                                INSERT INTO QueueAgents (Extension, QueueNumber, IsLoggedIN, LastUpdated, QueueName,DepartmentId,DepartmentName) 
-                                VALUES (@Extension, @QueueNumber, @IsLoggedIN, @LastUpdated,@QueueName,@DepartmentId,@DepartmentName) 
-                            END ";
-                        await connection.OpenAsync();
-
-                        using (SqlCommand cmd = new SqlCommand(query, connection))
-                        {
-                            cmd.Parameters.Add("@Extension", SqlDbType.NVarChar).Value = extension;
-                            cmd.Parameters.Add("@QueueNumber", SqlDbType.NVarChar).Value = queueNumber;
-                            cmd.Parameters.Add("@IsLoggedIN", SqlDbType.Bit).Value = isLoggedIN;
-                            cmd.Parameters.Add("@LastUpdated", SqlDbType.DateTime).Value = DateTime.Now.ToUniversalTime();
-                            cmd.Parameters.Add("@QueueName", SqlDbType.NVarChar).Value = queueName;
-                            cmd.Parameters.Add("@DepartmentId", SqlDbType.Int).Value = departmentId;
-                            cmd.Parameters.Add("@DepartmentName", SqlDbType.NVarChar).Value = departmentName;
-
-                            cmd.CommandTimeout = 0;
-                            await cmd.ExecuteNonQueryAsync();
-                        }
-                    }
-                    catch (Exception ex)
-                    {
-                        _log.Error("Method: AddORUpdateQueueAgentInfo, ERROR: " ,ex);
-                    }
-                    finally
-                    {
-                        if (connection.State == ConnectionState.Open)
-                        {
-                            await connection.CloseAsync();
-                        }
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                _log.Error($"Method: AddORUpdateQueueAgentInfo(),  ERROR: {ex.Message}");
-            }
-
-        }
-
-        /// <summary>
-        /// Clears the bad data.
-        /// </summary>
-        public async Task ClearBadData(SqlConnection connection)
-        {
-
-            DataTable dt1 = new DataTable();
-            try
-            {
-                await ClearStuckCalls(connection, "");
-
-                const string badDataQuery = "update QueueCalls set CallType='External" +
-                    "' where CallType='Internal \" \" Internal' or CallType='Queue \" \" Queue'";
-
-                using (SqlCommand cmd = new SqlCommand(badDataQuery, connection))
-                {
-                    cmd.CommandTimeout = 0;
-                    await cmd.ExecuteNonQueryAsync();
-                }
-
-                const string deleteCallLogSummary = "delete from CallLogSummary where FORMAT(ReceivedTime, 'yyyymmdd') <FORMAT( getdate(), 'yyyymmdd') and FromDN like '%#wcr%'";
-
-                using (SqlCommand cmd = new SqlCommand(deleteCallLogSummary, connection))
-                {
-                    cmd.CommandTimeout = 0;
-                    await cmd.ExecuteNonQueryAsync();
-                }
-            }
-            catch (Exception ex)
-            {
-                _log.Error("Method: ClearBadData, ERROR: " + ex.Message);
-            }
         }
 
         /// <summary>

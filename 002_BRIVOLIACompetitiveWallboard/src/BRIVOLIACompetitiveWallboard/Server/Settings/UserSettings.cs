@@ -301,10 +301,10 @@ public class UserSettings : IUserSettings
         set => UpdateSetting(value);
     }
 
-    public DateTimeOffset CallCountStartTime
+    public string CallCountStartTime
     {
-        get => DateTimeOffset.Parse(GetSetting());
-        set => UpdateSetting(value.ToString("o"));
+        get => GetSetting();
+        set => UpdateSetting(value);
     }
 
     public string CallCountStartTimeForSettings
@@ -313,10 +313,10 @@ public class UserSettings : IUserSettings
         set => UpdateSetting(value);
     }
 
-    public DateTimeOffset CallCountEndTime
+    public string CallCountEndTime
     {
-        get => DateTimeOffset.Parse(GetSetting());
-        set => UpdateSetting(value.ToString("o"));
+        get => GetSetting();
+        set => UpdateSetting(value);
     }
 
     public string CallCountEndTimeForSettings

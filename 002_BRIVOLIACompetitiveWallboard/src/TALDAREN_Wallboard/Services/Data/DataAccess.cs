@@ -10,7 +10,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
 {
     public partial class DataAccess : IDataAccess
     {
-        async void AddORUpdateQueueAgentInfo(string extension, string queueNumber, bool isLoggedIN, string queueName, int departmentId, string departmentName)
+        public async void AddORUpdateQueueAgentInfo(string extension, string queueNumber, bool isLoggedIN, string queueName, int departmentId, string departmentName)
         {
             try
             {
