@@ -5,7 +5,7 @@ using Microsoft.Extensions.Hosting;
 
 namespace _BRIVOLIA_Competitive_Wallboard.Data
 {
-    public class WallboardUpdaterService : BackgroundService
+    public class WallboardUpdaterService : BackgroundService, Quartz.IQuartzJobFactory
     {
         private readonly IServiceProvider _serviceProvider;
         private readonly IDbAccess _dbAccess;

@@ -55,7 +55,7 @@ namespace _BRIVOLIA_Competitive_Wallboard
 
             if (intIsLoggingOn == 0)
             {
-                var sqlServerSinkOptions = new Serilog.Sinks.MSSqlServer.SinkOptions
+                var sqlServerSinkOptions = new Serilog.Sinks.MSSqlServer.MSSqlServerSinkOptions
                 {
                     TableName = "Logging"
                 };
@@ -73,7 +73,7 @@ namespace _BRIVOLIA_Competitive_Wallboard
 
 			builder.Services.AddSingleton<WallBoardRelay>(services =>
             {
-                ServerWallBoardRelay? relay = new ServerWallBoardRelay(services.GetService<ILogger>()!);
+                ServerWallBoardRelay? relay = new ServerWallBoardRelay(services.GetService<ILogger>()!, services.GetRequiredService<Services.WallboardServiceLibrary>());
                 if (relay.SetupRelay())
                 {
                         relay.Connect();
@@ -153,12 +153,12 @@ namespace _BRIVOLIA_Competitive_Wallboard
 
 			builder.Services.AddTransient<ResponseCompressionMiddleware>();
 
-            builder.Services.AddHostedService<QuartzHostedService>();
-            builder.Services.AddSingleton<IQuartzJobFactory, QuartzHostedService>();
+            builder.Services.AddHostedService<WallboardUpdaterService>();
+            builder.Services.AddSingleton<IQuartzJobFactory, WallboardUpdaterService>();
           
             builder.Services.AddDbContext<DBContext>();
-            builder.Services.AddScoped<IUserSettings, MySettings>();
-            builder.Services.AddSingleton<DashboardHub>();
+            builder.Services.AddSingleton<IUserSettings, UserSettings>();
+            builder.Services.AddSingleton<Services.WallboardServiceLibrary>();
 
             var app = builder.Build();
 

@@ -1,9 +1,6 @@
 using DevExpress.Blazor;
 using MudBlazor;
 using _BRIVOLIA_Competitive_Wallboard.Data;
-using static _BRIVOLIA_Competitive_Wallboard.Data.Agent;
-using static _BRIVOLIA_Competitive_Wallboard.Data.StructProvider;
-using _BRIVOLIA_Competitive_Wallboard.Mappers;
 using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Hosting;

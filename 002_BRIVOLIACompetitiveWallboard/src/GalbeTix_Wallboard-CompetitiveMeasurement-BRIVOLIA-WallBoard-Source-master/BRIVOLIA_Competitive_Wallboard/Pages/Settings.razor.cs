@@ -1120,7 +1120,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
         }
 
 
-        [Inject] private WallboardServiceLibrary _relayService { get; set; }
+        [Inject] private _BRIVOLIA_Competitive_Wallboard.Services.WallboardServiceLibrary _relayService { get; set; }
         [Inject] private _BRIVOLIA_Competitive_Wallboard.Services.IDbAccess? _dbAccess { get; set; }
         [Inject] private _BRIVOLIA_Competitive_Wallboard.Services.IDataAccess? _dataAccess { get; set; }
         [Inject] private _BRIVOLIA_Competitive_Wallboard.Settings.IUserSettings _mySettings { get; set; }

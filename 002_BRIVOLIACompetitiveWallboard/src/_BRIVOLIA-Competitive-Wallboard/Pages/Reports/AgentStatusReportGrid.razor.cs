@@ -17,7 +17,7 @@ using System.Collections.Generic;
 using System.Drawing.Printing;
 using System.Linq;
 using System.Threading.Tasks;
-using WebDev;
+using System.Drawing.Printing;
 using Microsoft.Extensions.Logging;
 
 
