@@ -8,10 +8,6 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
     /// </summary>
     public class CustomDialog
     {
-        // DialogTemplate (Pages/DialogTemplate.cs), named by its type name so that this class builds whether or not
-        // that component is in the build yet; with it built, this is typeof(DialogTemplate).
-        private static readonly Type? _dialogTemplateType = Type.GetType("_BRIVOLIA_Competitive_Wallboard.Pages.DialogTemplate");
-
         private readonly IDialogService _dialogService;
 
         public CustomDialog(IDialogService dialogService)
@@ -23,9 +19,6 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
             string contentTitle, string contentText, string buttonText, Color buttonColor, string buttonIcon,
             MaxWidth maxWidth = MaxWidth.Small)
         {
-            if (_dialogTemplateType == null)
-                return null;
-
             var parameters = new DialogParameters
             {
                 { "HeaderColor", headerColor },
@@ -44,7 +37,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                 CloseButton = true,
                 NoHeader = true
             };
-            return await _dialogService.ShowAsync(_dialogTemplateType, string.Empty, parameters, options);
+            return await _dialogService.ShowAsync<DialogTemplate>(string.Empty, parameters, options);
         }
     }
 }
