@@ -14,6 +14,7 @@ using Microsoft.AspNetCore.Authentication.Cookies;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components.Authorization;
 using System.Reflection;
+using Blazored.SessionStorage;
 
 namespace _BRIVOLIA_Competitive_Wallboard
 {
@@ -151,14 +152,30 @@ namespace _BRIVOLIA_Competitive_Wallboard
 			});
 			#endregion Added
 
-			builder.Services.AddTransient<ResponseCompressionMiddleware>();
 
             builder.Services.AddHostedService<WallboardUpdaterService>();
             builder.Services.AddSingleton<IQuartzJobFactory, WallboardUpdaterService>();
           
             builder.Services.AddDbContext<DBContext>();
-            builder.Services.AddSingleton<IUserSettings, UserSettings>();
+            builder.Services.AddSingleton<IUserSettings>(new UserSettings
+            {
+                ConnectionString = builder.Configuration.GetConnectionString("ConnectionString")!,
+                FileLocationPath = builder.Configuration["FileLocationPath"]!,
+                PrireDorProtocol = builder.Configuration["AppSettings:PrireDorProtocol"]!,
+                PrireDorDnsName = builder.Configuration["AppSettings:PrireDorDnsName"]!,
+                PrireDorPort = builder.Configuration.GetValue<int>("AppSettings:PrireDorPort"),
+                ApiVersion = builder.Configuration["AppSettings:ApiVersion"]!
+            });
             builder.Services.AddSingleton<Services.WallboardServiceLibrary>();
+            builder.Services.AddSingleton<Services.DataAccess>();
+            builder.Services.AddSingleton<Services.IDataAccess>(services => services.GetRequiredService<Services.DataAccess>());
+            builder.Services.AddSingleton<Services.IDbAccess, Services.DbAccess>();
+            builder.Services.AddScoped<Services.ChangelogService>();
+            builder.Services.AddScoped<Pages.CustomDialog>();
+            builder.Services.AddScoped<AuthenticationStateProvider, Authentication.CustomAuthenticationStateProvider>();
+            builder.Services.AddBlazoredSessionStorage();
+            builder.Services.AddControllers();
+            LanvoLix.Licensing.LanvoLixLicenseManager.RouteProbeAddress = builder.Configuration["Licensing:RouteProbeAddress"]!;
 
             var app = builder.Build();
 
@@ -176,13 +193,20 @@ namespace _BRIVOLIA_Competitive_Wallboard
 			#endregion Added
 
             app.UseStaticFiles();
+            app.UseStaticFiles(new StaticFileOptions
+            {
+                FileProvider = new Microsoft.Extensions.FileProviders.PhysicalFileProvider(Directory.CreateDirectory(builder.Configuration["FileLocationPath"]!).FullName),
+                RequestPath = "/LanvoLixImageFiles"
+            });
             app.UseRouting();
 
-            app.MapBlazorHub();
+            app.MapBlazorHub().AllowAnonymous();
+            app.MapHub<Services.WallboardServiceLibrary>("/LanvoLixCWallboardHub").AllowAnonymous();
+            app.Services.GetRequiredService<WallBoardRelay>();
 
 			#region Added
 			app.UseAntiforgery();
-			app.MapControllers();
+			app.MapControllers().AllowAnonymous();
 			app.UseAuthentication();
 			app.UseAuthorization();
 			app.MapRazorPages();
