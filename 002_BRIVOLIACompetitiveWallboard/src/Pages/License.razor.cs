@@ -15,6 +15,9 @@ using _BRIVOLIA_Competitive_Wallboard.Data;
 using MySqlConnector;
 using Microsoft.Data.SqlClient;
 using System.Runtime.CompilerServices;
+using _BRIVOLIA_Competitive_Wallboard.Settings;
+using LanvoLix.Licensing;
+using Task = System.Threading.Tasks.Task;
 
 namespace _BRIVOLIA_Competitive_Wallboard.Pages
 {
@@ -38,6 +41,10 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
         private string errors = string.Empty;
 
         [Inject] private NavigationManager NavigationManager { get; set; } = null!;
+        [Inject] private IConfiguration Configuration { get; set; } = null!;
+
+        // The key that the key manager and its clients encrypt the registration with (as RestClient has it).
+        private const string KeyManagerKey = "REPLACE_WITH_KEY";
 
         private int reg_state = 0;
 
@@ -63,6 +70,38 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                 reg_text = "Registering...";
                 StateHasChanged();
 
+                LicenseRegisterRequest request = new LicenseRegisterRequest
+                {
+                    Key = licenseModel.Key, CustomerName = licenseModel.CustName, ContactName = licenseModel.ContactName,
+                    Address1 = licenseModel.Address1, Address2 = licenseModel.Address2, Address3 = licenseModel.Address3,
+                    City = licenseModel.City, State = licenseModel.State, Zip = licenseModel.ZipCode, Country = licenseModel.Country,
+                    Phone = licenseModel.Phone, Email = licenseModel.Email, Reseller = licenseModel.Reseller,
+                    VTProduct = ProjectConstants.ProductCode, VTVersion = ProjectConstants.ProductVersionNumber,
+                    PBXProduct = _mysettings.Prod3CX, PBXVersion = ProjectConstants.PBX, PBXSimCalls = _mysettings.TCXScString,
+                    CPU = LanvoLixLicenseManager.GetCPU(), HD = LanvoLixLicenseManager.GetHardDisk(), MAC = LanvoLixLicenseManager.GetMAC(),
+                    PC = LanvoLixLicenseManager.GetPCName(), IP = LanvoLixLicenseManager.GetLocalNicProperties().IpAddress
+                };
+                RestClient.Init(Configuration["Licensing:KeyManagerUrl"]!);
+                string encryptedResponse = await RestClient.RegisterLicense(Uri.EscapeDataString(LanvoLixLicenseManager.EncryptLicenseRequest(request, KeyManagerKey)));
+                LicenseRegisterResponse response = LanvoLixLicenseManager.DecryptLicenseResponse(encryptedResponse, KeyManagerKey);
+                if (string.IsNullOrEmpty(response.Err) && !string.IsNullOrEmpty(response.Key))
+                {
+                    _mysettings.Licenses = response.LicQTY;
+                    _mysettings.ActiveDate = response.LicAct;
+                    _mysettings.ExpireDate = response.LicExp;
+                    _mysettings.VTProduct = response.VTProduct;
+                    _mysettings.TCXProduct = response.PBXProduct;
+                    _mysettings.TCXScString = response.PBXSimCalls;
+                    await ReadSettings();
+                    reg_state = 2;
+                    reg_text = "Registered.";
+                }
+                else
+                {
+                    reg_state = 3;
+                    reg_text = "Registration failed.";
+                    errors = response.Err ?? string.Empty;
+                }
                 StateHasChanged();
 
             }

@@ -43,6 +43,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
     public class WallboardServiceLibrary : Hub, IHostedService,IDisposable
     {
         public static Client? rsClient { get; set; }
+        public static string ProductVersionsUrl { get; set; } = "https://installers.example/Downloads/Updater/ProductVersions.json";
         private static readonly HttpClient client = new HttpClient();
         private DateTime lastUpdateDate = DateTime.Now;
 
@@ -3281,7 +3282,7 @@ DELETE FROM CTE WHERE rn > 1;";
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                 var strContent = String.Empty;
 
-                var response = await client.GetAsync(String.Format("https://installers.example/Downloads/Updater/ProductVersions.json"));
+                var response = await client.GetAsync(String.Format(ProductVersionsUrl));
 
                 if (response.IsSuccessStatusCode)
                 {

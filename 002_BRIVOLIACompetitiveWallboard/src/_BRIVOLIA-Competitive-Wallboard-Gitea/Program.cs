@@ -176,6 +176,7 @@ namespace _BRIVOLIA_Competitive_Wallboard
             builder.Services.AddBlazoredSessionStorage();
             builder.Services.AddControllers();
             LanvoLix.Licensing.LanvoLixLicenseManager.RouteProbeAddress = builder.Configuration["Licensing:RouteProbeAddress"]!;
+            Services.WallboardServiceLibrary.ProductVersionsUrl = builder.Configuration["Updater:ProductVersionsUrl"]!;
 
             var app = builder.Build();
 
