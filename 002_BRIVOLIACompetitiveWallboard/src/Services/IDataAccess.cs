@@ -102,6 +102,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
         Task EndCallLogInfo(string extension, string callId, DateTime callEnd, bool IsOutBound);
         Task ClearBadData(SqlConnection connection);
         Task ClearStuckCalls(SqlConnection connection, string HCallID);
+        Task PurgeCallFromQueueAndSetAgentAvailable(SqlConnection connection, string HCallID);
         Task<bool> ModifyCounters(string type);
         Task<bool> ReCalculateCallLogData(string extGroup);
         void UpdateRingTime();

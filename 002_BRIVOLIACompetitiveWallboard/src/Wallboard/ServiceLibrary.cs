@@ -946,7 +946,7 @@ DELETE FROM CTE WHERE rn > 1;";
                                 {
                                     return;
                                 }    
-                                await _dataAccess.ClearStuckCalls(connection, ACTIVECONVALUE);
+                                await _dataAccess.PurgeCallFromQueueAndSetAgentAvailable(connection, ACTIVECONVALUE);
                             }
                            else{
                                 await _dataAccess.ClearBadData(connection);

@@ -74,7 +74,7 @@ namespace _BRIVOLIA_Competitive_Wallboard
 
 			builder.Services.AddSingleton<WallBoardRelay>(services =>
             {
-                ServerWallBoardRelay? relay = new ServerWallBoardRelay(services.GetService<ILogger>()!, services.GetRequiredService<Services.WallboardServiceLibrary>());
+                ServerWallBoardRelay? relay = new ServerWallBoardRelay(services.GetService<ILogger>()!, services.GetRequiredService<Services.WallboardServiceLibrary>(), services.GetRequiredService<Services.IDbAccess>());
                 if (relay.SetupRelay())
                 {
                         relay.Connect();

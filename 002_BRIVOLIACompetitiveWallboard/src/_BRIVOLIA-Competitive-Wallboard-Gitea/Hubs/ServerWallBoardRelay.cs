@@ -11,11 +11,13 @@ namespace _BRIVOLIA_Competitive_Wallboard.Hubs
     {
         private readonly ILogger _log;
         private readonly WallboardServiceLibrary _serviceLibrary;
+        private readonly IDbAccess _dbAccess;
 
-        public ServerWallBoardRelay(ILogger logger, WallboardServiceLibrary serviceLibrary)
+        public ServerWallBoardRelay(ILogger logger, WallboardServiceLibrary serviceLibrary, IDbAccess dbAccess)
         {
             _log = logger ?? Log.ForContext<ServerWallBoardRelay>();
             _serviceLibrary = serviceLibrary;
+            _dbAccess = dbAccess;
         }
 
         public override bool SetupRelay()
@@ -26,6 +28,13 @@ namespace _BRIVOLIA_Competitive_Wallboard.Hubs
                 {
                     connection.Open();
                 }
+                // The report and statistics procedures read the Exporter database; they are (re)created at every start.
+                string exporterDatabase = _serviceLibrary._mySettings.ExporterDatabaseName;
+                _dbAccess.EnsureExporterDependencies(exporterDatabase).GetAwaiter().GetResult();
+                _dbAccess.CreateExtensionStatisticsSP(exporterDatabase).GetAwaiter().GetResult();
+                _dbAccess.CreateQueueStatisticsSP(exporterDatabase).GetAwaiter().GetResult();
+                _dbAccess.CreateExtensionCallLogReportSP(exporterDatabase).GetAwaiter().GetResult();
+                _dbAccess.CreateQueueLogReportSP(exporterDatabase).GetAwaiter().GetResult();
                 return true;
             }
             catch (Exception ex)

@@ -232,8 +232,11 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
         {
             try
             {
+                DataTable openCalls = new DataTable();
                 using (SqlCommand command = new SqlCommand(@"SELECT [Extension], [CallId], [RingTime], [CallEnd], [CallStart] FROM CallLog_Day WHERE [CallEnd] IS NULL", connection))
-                using (SqlDataReader reader = command.ExecuteReader())
+                using (SqlDataReader openCallReader = command.ExecuteReader())
+                    openCalls.Load(openCallReader); // read first: the updates below run on the same connection
+                using (DataTableReader reader = openCalls.CreateDataReader())
                 {
                     while (reader.Read())
                     {
@@ -283,7 +286,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
                 _log.Error(ex.StackTrace);
             }
         }
-        private async Task PurgeCallFromQueueAndSetAgentAvailable(SqlConnection connection, string HCallID)
+        public async Task PurgeCallFromQueueAndSetAgentAvailable(SqlConnection connection, string HCallID)
         {
             try
             {
@@ -311,7 +314,10 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
                 using (SqlCommand command = new SqlCommand(query, connection))
                 {
                     AddCallIdParameters(command);
-                    using (SqlDataReader reader = command.ExecuteReader())
+                    DataTable openCalls = new DataTable();
+                    using (SqlDataReader openCallReader = command.ExecuteReader())
+                        openCalls.Load(openCallReader); // read first: the updates below run on the same connection
+                    using (DataTableReader reader = openCalls.CreateDataReader())
                     {
                         while (reader.Read())
                         {
