@@ -508,6 +508,8 @@ GO
 --   ExcludePlayFile   .ToLower() before sp_Extension_Statistics_Report is run
 --   CallCountStartTime/EndTime (+ ...ForSettings)   shift window, read with Convert.ToDateTime/TimeSpan.TryParse
 --   Culture, SelectedCulture   new CultureInfo(...) on the layout and report pages
+--   ExporterDatabaseName   the start (re)creates the statistics and report procedures with [<this name>].dbo...;
+--                          'Exporter' is the database name the start script gives the Exporter stand-in
 IF NOT EXISTS (SELECT 1 FROM dbo.settings WHERE SettingID = N'WorkHourType')
     INSERT INTO dbo.settings (SettingID, SettingValue) VALUES (N'WorkHourType', N'Regular');
 IF NOT EXISTS (SELECT 1 FROM dbo.settings WHERE SettingID = N'Frequency')
@@ -540,6 +542,8 @@ IF NOT EXISTS (SELECT 1 FROM dbo.settings WHERE SettingID = N'Culture')
     INSERT INTO dbo.settings (SettingID, SettingValue) VALUES (N'Culture', N'en-US');
 IF NOT EXISTS (SELECT 1 FROM dbo.settings WHERE SettingID = N'SelectedCulture')
     INSERT INTO dbo.settings (SettingID, SettingValue) VALUES (N'SelectedCulture', N'en-US');
+IF NOT EXISTS (SELECT 1 FROM dbo.settings WHERE SettingID = N'ExporterDatabaseName')
+    INSERT INTO dbo.settings (SettingID, SettingValue) VALUES (N'ExporterDatabaseName', N'Exporter');
 GO
 
 -- The 3CX roles and their default permissions (the switch in InsertRoleIfNotExist / ResetRoleToDefaultPermissions).

@@ -242,6 +242,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
                 if (queueCallRecord != null)
                 {
                     queueCallRecord.EndTime = DateTimeOffset.Now;
+                    queueCallRecord.StartTime ??= queueCallRecord.EndTime; // answered: the agent took the call now
 
                     if (queueCallRecord.StartTime != null)
                     {
@@ -289,6 +290,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
                 if (queueCallRecord != null)
                 {
                     queueCallRecord.EndTime = DateTimeOffset.UtcNow;
+                    queueCallRecord.StartTime ??= queueCallRecord.EndTime; // answered: the agent took the call now
                     if (queueCallRecord.StartTime != null)
                     {
                         queueCallRecord.ServicingTime = queueCallRecord.EndTime.Value - queueCallRecord.StartTime.Value;

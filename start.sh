@@ -1,0 +1,24 @@
+#!/usr/bin/env bash
+# Starts the BRIVOLIA Competitive Wallboard on this machine: the stand-ins (SQL Server with the databases,
+# the 3CX relay, the licence key manager) and then the program itself (Program.Main) on http://127.0.0.1:7250.
+# Ctrl+C stops everything. Data is kept in .data/ (delete it for a fresh start).
+set -euo pipefail
+cd "$(dirname "$0")"
+root=$(pwd)
+dotnet build BRIVOLIACompetitiveWallboard.sln -v quiet -nologo
+
+pids=()
+trap 'kill "${pids[@]}" 2>/dev/null || true' EXIT
+wait_for_port() { for _ in $(seq 1 120); do (exec 3<>"/dev/tcp/127.0.0.1/$1") 2>/dev/null && return 0; sleep 0.5; done; echo "port $1 did not open" >&2; exit 1; }
+
+mkdir -p .data
+dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServerStandIn.dll --port 14330 --data .data/sql \
+  --script "BRIVOLIA Competitive Wallboard=002_BRIVOLIACompetitiveWallboard/Database/Wallboard.sql" \
+  --script "BRIVOLIA Custom Presence Status=002_BRIVOLIACompetitiveWallboard/Database/CustomPresence.sql" \
+  --script "Exporter=stubs/Exporter/Exporter.sql" & pids+=($!)
+(cd stubs/Relay/bin/Debug/net10.0 && exec dotnet Relay.dll --port 7260) & pids+=($!)
+(cd stubs/KeyManager/bin/Debug/net10.0 && exec dotnet KeyManager.dll --urls http://127.0.0.1:7270) & pids+=($!)
+wait_for_port 14330; wait_for_port 7260; wait_for_port 7270
+
+echo "Open http://127.0.0.1:7250/"
+cd 002_BRIVOLIACompetitiveWallboard && dotnet run --no-build
