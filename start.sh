@@ -21,4 +21,5 @@ dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServerStandIn.dll --port 14330 --dat
 wait_for_port 14330; wait_for_port 7260; wait_for_port 7270
 
 echo "Open http://127.0.0.1:7250/"
-cd 002_BRIVOLIACompetitiveWallboard && dotnet run --no-build
+# From its output folder, where its settings are and where the Logs page looks for the log files.
+cd 002_BRIVOLIACompetitiveWallboard/bin/Debug/net10.0 && ASPNETCORE_ENVIRONMENT=Development ./BRIVOLIA_Competitive_Wallboard

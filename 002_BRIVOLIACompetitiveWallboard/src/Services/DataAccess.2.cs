@@ -443,7 +443,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
                             cmd.ExecuteNonQuery();
                         }
                         await CreateAgentStatus(extension, agentName, groupId, groupName);
-                        await InsertCallLogSummary(extension, agentName,presence,connection);
+                        await InsertCallLogSummary(connection, extension, presence);
                     }
                     catch (Exception exception)
                     {

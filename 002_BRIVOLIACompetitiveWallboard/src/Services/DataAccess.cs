@@ -582,7 +582,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
                                         cmdUpdate.ExecuteNonQuery();
                                     }
                                 }
-                                await InsertCallLogSummary(extension.Number, AgentName, presence, connection);
+                                await InsertCallLogSummary(connection, extension.Number, presence);
                             }
                         }
                     }

@@ -30,6 +30,7 @@ namespace _BRIVOLIA_Competitive_Wallboard
 		static void Main(string[] args)
         {
 			var builder = WebApplication.CreateBuilder(args);
+			Log.Logger = new LoggerConfiguration().ReadFrom.Configuration(builder.Configuration).CreateLogger(); // the static logger the services and pages write to
 
 			builder.WebHost.ConfigureKestrel(serverOptions =>
 			{

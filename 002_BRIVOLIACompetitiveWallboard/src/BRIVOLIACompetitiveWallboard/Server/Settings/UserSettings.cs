@@ -597,7 +597,7 @@ public class UserSettings : IUserSettings
     public int UserLevel { get; set; }
     #endregion
     public string LoginException { get; set; }
-    public string AllVisibleItemsSub { get; set; }
+    public string AllVisibleItemsSub { get; set; } = MySettings.AllVisibleItemsSub;
     public string[] VisibleColumns { get; set; }
     public string[] VisibleSubColumns { get; set; }
     #endregion
