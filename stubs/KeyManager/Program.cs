@@ -9,6 +9,7 @@ string key = app.Configuration["SharedKey"] ?? "REPLACE_WITH_KEY";
 
 app.MapGet("/api/registerlicense/{**request}", (string request) =>
 {
+    app.Logger.LogInformation("registration request {Request}", request);
     var registration = LanvoLixLicenseManager.DecryptLicenseRequest(Uri.UnescapeDataString(request), key);
     string err = registration == null
         ? "The registration request could not be read."
