@@ -50,6 +50,34 @@ namespace BRIVOLIACompetitiveWallboard.Tests
             ApiVersion = Configuration["AppSettings:ApiVersion"]!
         };
 
+        private Task<WallboardServiceLibrary> listener;
+
+        /// <summary>The service library as the program's relay start runs it (once per process: its relay client is static).</summary>
+        public Task<WallboardServiceLibrary> StartedListenerAsync()
+        {
+            lock (processes)
+                return listener ??= StartListenerAsync();
+        }
+
+        private async Task<WallboardServiceLibrary> StartListenerAsync()
+        {
+            var (settings, dataAccess, dbAccess) = NewServices();
+            var library = new WallboardServiceLibrary(settings, dataAccess, dbAccess);
+            var relay = new _BRIVOLIA_Competitive_Wallboard.Hubs.ServerWallBoardRelay(null, library, dbAccess);
+            Assert.True(relay.SetupRelay());
+            Assert.True(await library.StartCallEventListener());
+            return library;
+        }
+
+        public async Task<string> ControlAsync(string path, string json = null)
+        {
+            using var http = new HttpClient();
+            var response = await http.PostAsync(RelayUrl + "/control/" + path, new StringContent(json ?? "{}", System.Text.Encoding.UTF8, "application/json"));
+            string body = await response.Content.ReadAsStringAsync();
+            Assert.True(response.IsSuccessStatusCode, body);
+            return body;
+        }
+
         public (UserSettings settings, DataAccess dataAccess, DbAccess dbAccess) NewServices()
         {
             var settings = NewSettings();
