@@ -510,6 +510,13 @@ GO
 --   Culture, SelectedCulture   new CultureInfo(...) on the layout and report pages
 --   ExporterDatabaseName   the start (re)creates the statistics and report procedures with [<this name>].dbo...;
 --                          'Exporter' is the database name the start script gives the Exporter stand-in
+--   ClintLogo, ExtGroupsOrder, VisibleExtensionGroupList   read with Path.Combine/Split; empty until chosen in Settings
+IF NOT EXISTS (SELECT 1 FROM dbo.settings WHERE SettingID = N'ClintLogo')
+    INSERT INTO dbo.settings (SettingID, SettingValue) VALUES (N'ClintLogo', N'');
+IF NOT EXISTS (SELECT 1 FROM dbo.settings WHERE SettingID = N'ExtGroupsOrder')
+    INSERT INTO dbo.settings (SettingID, SettingValue) VALUES (N'ExtGroupsOrder', N'');
+IF NOT EXISTS (SELECT 1 FROM dbo.settings WHERE SettingID = N'VisibleExtensionGroupList')
+    INSERT INTO dbo.settings (SettingID, SettingValue) VALUES (N'VisibleExtensionGroupList', N'');
 IF NOT EXISTS (SELECT 1 FROM dbo.settings WHERE SettingID = N'WorkHourType')
     INSERT INTO dbo.settings (SettingID, SettingValue) VALUES (N'WorkHourType', N'Regular');
 IF NOT EXISTS (SELECT 1 FROM dbo.settings WHERE SettingID = N'Frequency')

@@ -88,7 +88,8 @@ namespace DevExpress.Blazor
 
         private TValue ValueOf(TData item)
         {
-            if (!string.IsNullOrEmpty(ValueFieldName)) return ConvertValue(FieldAccessor.GetValue(item, ValueFieldName));
+            if (!string.IsNullOrEmpty(ValueFieldName) && !(item is TValue && !(FieldAccessor.GetValue(item, ValueFieldName) is TValue)))
+                return ConvertValue(FieldAccessor.GetValue(item, ValueFieldName));
             return item is TValue v ? v : ConvertValue(item);
         }
 
@@ -224,7 +225,8 @@ namespace DevExpress.Blazor
         {
             object raw = string.IsNullOrEmpty(ValueFieldName) ? item : FieldAccessor.GetValue(item, ValueFieldName);
             if (raw is TValue v) return v;
-            return ValueConverter.TryTo<TValue>(raw, out var converted) ? converted : default;
+            if (ValueConverter.TryTo<TValue>(raw, out var converted)) return converted;
+            return item is TValue whole ? whole : default; // the values are the data items themselves
         }
 
         private string TextOf(TData item) => string.IsNullOrEmpty(TextFieldName)
@@ -373,9 +375,9 @@ namespace DevExpress.Blazor
             {
                 var dt = DateTime.Parse(text, CultureInfo.InvariantCulture);
                 var type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
-                result = type == typeof(DateOnly) ? DateOnly.FromDateTime(dt)
-                    : type == typeof(DateTimeOffset) ? new DateTimeOffset(dt)
-                    : dt;
+                result = type == typeof(DateOnly) ? (object)DateOnly.FromDateTime(dt)
+                    : type == typeof(DateTimeOffset) ? (object)new DateTimeOffset(dt)
+                    : (object)dt;
             }
             if (result == null && default(T) != null) return; // a non-nullable date cannot be cleared
             Date = (T)result;

@@ -83,6 +83,8 @@ namespace BRIVOLIACompetitiveWallboard.Tests
 
             Assert.EndsWith("/Login", context.Services.GetRequiredService<NavigationManager>().Uri);
             Assert.Equal("true", context.Session.Text("IsLoggedOut"));
+            var afterwards = context.Render<MainLayout>();
+            afterwards.WaitForAssertion(() => Assert.Contains("User not authorized.", afterwards.Markup));
         }
 
         [Fact]

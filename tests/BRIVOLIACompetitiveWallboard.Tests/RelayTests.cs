@@ -35,6 +35,7 @@ namespace BRIVOLIACompetitiveWallboard.Tests
             await standIns.ControlAsync("extensions/102/presence", "{\"profile\":\"Custom 2\"}");
 
             Assert.Equal("Business Trip", await standIns.WaitForValueAsync("SELECT PresenceStatus FROM CallLogSummary WHERE Extension = '102'", "Business Trip"));
+            Assert.Equal("Business Trip", await standIns.WaitForValueAsync("SELECT Presence FROM Agent WHERE Extension = '102'", "Business Trip"));
         }
 
         [Fact]

@@ -36,7 +36,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
 
         #endregion
 
-        private Serilog.ILogger _log;
+        private Serilog.ILogger _log = Serilog.Log.ForContext<QueueCallLogReportsGrid>();
         private IQueryable<IQueueCallsReportData> recData;
 
         #region Initialize

@@ -1516,7 +1516,7 @@ DELETE FROM CTE WHERE rn > 1;";
                     _dataAccess.UpdateAgentPresenceDetails(e.Extension, presense, presense);
 
                 }
-                _dataAccess.UpdateAgentStatus(e.Extension, presense, CustomStatus, DxColor);
+                _dataAccess.UpdateAgentStatus(e.Extension, presense, 0, CustomStatus, DxColor);
 
                 if (Clients != null)
                 {

@@ -165,7 +165,13 @@ namespace _BRIVOLIA_Competitive_Wallboard
                 PrireDorProtocol = builder.Configuration["AppSettings:PrireDorProtocol"]!,
                 PrireDorDnsName = builder.Configuration["AppSettings:PrireDorDnsName"]!,
                 PrireDorPort = builder.Configuration.GetValue<int>("AppSettings:PrireDorPort"),
-                ApiVersion = builder.Configuration["AppSettings:ApiVersion"]!
+                ApiVersion = builder.Configuration["AppSettings:ApiVersion"]!,
+                // the look of the header until Branding saves its own (as SiteSettingsController.ResetChanges has it)
+                GradientTop = "#594ae2",
+                GradientBottom = "#594ae2",
+                GridColor = "#594ae2",
+                MenuLogo = "",
+                PrefixHeader = "BRIVOLIA Competitive Wallboard"
             });
             builder.Services.AddSingleton<Services.WallboardServiceLibrary>();
             builder.Services.AddSingleton<Services.DataAccess>();

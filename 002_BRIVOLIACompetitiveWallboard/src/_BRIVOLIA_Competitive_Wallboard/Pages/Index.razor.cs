@@ -294,7 +294,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
         private string PasswordInputType = "password";
         private string AdornmentIcon = "visibility_off";
 
-        private static string _Result { get; set; } = "";
+        private string _Result { get; set; } = "";
         private static string _updateColor = "Green:Defalt";
         protected override async Task OnInitializedAsync()
         {
@@ -648,6 +648,8 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                         {
                             Licensereg_state = 1;
                             errorsMessage = "We are unable to validate your LanvoLix license key. Your Relay has been set to Free Mode. Please contact LanvoLix Technical Support/ Register Relay.";
+                            TextMessage = errorsMessage;
+                            PopupVisibleSave = true;
                         }
 
                     }

@@ -221,8 +221,12 @@ namespace _BRIVOLIA_Competitive_Wallboard.Shared
                 __builder.OpenElement(98, "div");
                 __builder.AddAttribute(99, "class", "card-body");
 #nullable restore
-                switch (selectedTabIndex)
+                switch (GetTabIndexFromUri(_navigationManager.ToBaseRelativePath(_navigationManager.Uri)) < 0 ? -1 : selectedTabIndex)
                 {
+                    case -1:
+                        // A page of its own (not one of the tabs): the routed page itself.
+                        __builder.AddContent(106, Body);
+                        break;
                     case 0:
 #nullable disable
                         __builder.OpenComponent<global::_BRIVOLIA_Competitive_Wallboard.Pages.Wallboard>(100);
@@ -709,6 +713,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Shared
         {
             // Clear login state from session
             await sessionStorage.SetItemAsync("IsLoggedOut", "true");
+            await sessionStorage.SetItemAsync<Role_Preferences>("Role_Preferences", null);
 
             // Force AuthenticationStateProvider to re-render so AuthorizeRouteView shows Login
             var authStateProvider = (_BRIVOLIA_Competitive_Wallboard.Authentication.CustomAuthenticationStateProvider)AuthStateProvider;

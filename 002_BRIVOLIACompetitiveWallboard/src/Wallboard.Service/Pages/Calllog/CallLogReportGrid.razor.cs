@@ -30,7 +30,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
         bool isLoading = false;
         bool useVirtualScrolling = false;
         private bool AutoCollapseDetailRow { get; set; }
-        private readonly ILogger _log;
+        private readonly ILogger _log = Log.ForContext<CallLogReportGrid>();
         private List<AllTimeZones> timeZones = new();
         private AllTimeZones AllTimeZones = new();
         private DateTime startDate { get; set; }
