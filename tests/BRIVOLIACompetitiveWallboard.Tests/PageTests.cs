@@ -1,5 +1,6 @@
 using _BRIVOLIA_Competitive_Wallboard.Data;
 using _BRIVOLIA_Competitive_Wallboard.Pages;
+using _BRIVOLIA_Competitive_Wallboard.Settings;
 using _BRIVOLIA_Competitive_Wallboard.Shared;
 using Bunit;
 using LanvoLix.Common;
@@ -101,6 +102,33 @@ namespace BRIVOLIACompetitiveWallboard.Tests
                 Assert.Equal(new[] { "Wallboard", "Reports" }, tabs);
                 Assert.Contains("Anna Berger", layout.Markup);
             }, TimeSpan.FromSeconds(10));
+        }
+    
+        [Fact]
+        public async Task QueuesTabShowsTheQueuesTheLoginPreparedForTheAgent()
+        {
+            using var context = await NewContextAsync();
+            context.SignIn("103", "103 David Moreau", new Role_Preferences { roleName = "managers", wallboard = true, queues = true, settings = true, reports = true, logs = true });
+            context.Services.GetRequiredService<IUserSettings>().VisibleExtensionGroupList = "Sales,Support";
+            var login = context.Render<_BRIVOLIA_Competitive_Wallboard.Pages.Index>();
+            await login.Instance.InsertQueuesandDepartments("103");
+            context.Services.GetRequiredService<NavigationManager>().NavigateTo("/Queues");
+
+            var layout = context.Render<MainLayout>();
+
+            layout.WaitForAssertion(() => Assert.Contains("Support Queue", layout.Markup), TimeSpan.FromSeconds(10));
+        }
+
+        [Fact]
+        public async Task APageOfItsOwnRendersInsideTheLayout()
+        {
+            using var context = await NewContextAsync();
+            context.SignIn("103", "103 David Moreau", new Role_Preferences { roleName = "managers", wallboard = true, queues = true, settings = true, reports = true, logs = true });
+            context.Services.GetRequiredService<NavigationManager>().NavigateTo("/License");
+
+            var layout = context.Render<MainLayout>(parameters => parameters.Add(l => l.Body, body => { body.OpenComponent<License>(0); body.CloseComponent(); }));
+
+            layout.WaitForAssertion(() => Assert.Contains("License Information", layout.Markup));
         }
     }
 }
