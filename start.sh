@@ -16,7 +16,9 @@ dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServerStandIn.dll --port 14330 --dat
   --script "BRIVOLIA Competitive Wallboard=002_BRIVOLIACompetitiveWallboard/Database/Wallboard.sql" \
   --script "BRIVOLIA Custom Presence Status=002_BRIVOLIACompetitiveWallboard/Database/CustomPresence.sql" \
   --script "Exporter=stubs/Exporter/Exporter.sql" & pids+=($!)
-(cd stubs/Relay/bin/Debug/net10.0 && exec dotnet Relay.dll --port 7260) & pids+=($!)
+# The relay copies each ended call into the Exporter database, as the Exporter product does.
+(cd stubs/Relay/bin/Debug/net10.0 && exec dotnet Relay.dll --port 7260 \
+  "--Relay:ExporterConnectionString=Server=127.0.0.1,14330;Database=Exporter;User Id=sa;Password=StandIn-2026;Encrypt=False;TrustServerCertificate=True") & pids+=($!)
 (cd stubs/KeyManager/bin/Debug/net10.0 && exec dotnet KeyManager.dll --urls http://127.0.0.1:7270) & pids+=($!)
 wait_for_port 14330; wait_for_port 7260; wait_for_port 7270
 

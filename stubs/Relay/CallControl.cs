@@ -21,12 +21,14 @@ public sealed class CallControl
 {
     readonly PhoneSystem pbx;
     readonly RelayEvents events;
+    readonly ExporterCopy exporter;
     readonly SemaphoreSlim gate = new(1, 1);
 
-    public CallControl(PhoneSystem pbx, RelayEvents events)
+    public CallControl(PhoneSystem pbx, RelayEvents events, ExporterCopy exporter)
     {
         this.pbx = pbx;
         this.events = events;
+        this.exporter = exporter;
     }
 
     /// <summary>Runs one operation and raises its events, in order, before the next operation starts.</summary>
@@ -270,6 +272,8 @@ public sealed class CallControl
             .Concat(call.Legs.Where(l => l.DnType != "Extension"))
             .ToList();
         var summary = Describe(call);
+        // The call's records go to the Exporter database (when set up), taken while the call still has its legs.
+        exporter.CallEnded(call, DateTime.UtcNow);
         foreach (var leg in order)
         {
             // The leg leaves the state first, so REST reads made on the event (IsInCall ...) see it gone;

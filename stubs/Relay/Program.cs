@@ -38,6 +38,7 @@ builder.Services.AddSingleton(options);
 builder.Services.AddSingleton(new PhoneSystem(data));
 builder.Services.AddSingleton(new TokenService(options, publicKey));
 builder.Services.AddSingleton<RelayEvents>();
+builder.Services.AddSingleton<ExporterCopy>();
 builder.Services.AddSingleton<CallControl>();
 builder.Services.AddSignalR()
     .AddJsonProtocol(o =>

@@ -32,7 +32,8 @@ namespace BRIVOLIACompetitiveWallboard.Tests
                 "--script", $"{sql.InitialCatalog}={Path.Combine(Root, "002_BRIVOLIACompetitiveWallboard", "Database", "Wallboard.sql")}",
                 "--script", $"BRIVOLIA Custom Presence Status={Path.Combine(Root, "002_BRIVOLIACompetitiveWallboard", "Database", "CustomPresence.sql")}",
                 "--script", $"Exporter={Path.Combine(Root, "stubs", "Exporter", "Exporter.sql")}");
-            Start(Output("Relay"), "Relay.dll", "--port", Configuration["AppSettings:PrireDorPort"]!);
+            Start(Output("Relay"), "Relay.dll", "--port", Configuration["AppSettings:PrireDorPort"]!,
+                "--Relay:ExporterConnectionString=" + new SqlConnectionStringBuilder(ConnectionString) { InitialCatalog = "Exporter" });
             Start(Output("KeyManager"), "KeyManager.dll", "--urls", new Uri(Configuration["Licensing:KeyManagerUrl"]!).GetLeftPart(UriPartial.Authority));
             WaitForPort(int.Parse(sql.DataSource.Split(',')[1]));
             WaitForPort(int.Parse(Configuration["AppSettings:PrireDorPort"]!));
