@@ -26,6 +26,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Data
                     using var scope = _serviceProvider.CreateScope();
                     var _context = scope.ServiceProvider.GetRequiredService<WallboardDbContext>();
                     await _dbAccess.UpdateCallLogSummary(_mySettings.SelectedTimezone, _mySettings.ExcludePlayFile, _mySettings.Shiftresult, _mySettings.CallCountStartTimeForSettings, _mySettings.CallCountEndTimeForSettings, _mySettings.isInternalCall, _mySettings.MinCallDuration);
+                    await _dbAccess.UpdateQueueCallLogSummary(_mySettings.AnsweredSLA, 0, _mySettings.SelectedTimezone);
 
                     await Task.Delay(_mySettings.Frequency * 1000, stoppingToken);
                 }

@@ -26,8 +26,8 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
         private bool AutoCollapseDetailRow { get; set; }
         private List<AllTimeZones> timeZones = new List<AllTimeZones>();
         private AllTimeZones selectedTimeZone = new AllTimeZones();
-        private DateTime startDate { get; set; }
-        private DateTime endDate { get; set; }
+        private DateTime startDate { get; set; } = DateTime.Now;
+        private DateTime endDate { get; set; } = DateTime.Now;
         private bool ExportSelectedRowsOnly { get; set; }
         private TimeZoneInfo serverTimeZone;
         private string selectedCultureName;

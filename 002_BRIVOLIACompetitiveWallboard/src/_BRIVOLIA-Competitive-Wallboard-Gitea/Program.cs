@@ -173,6 +173,7 @@ namespace _BRIVOLIA_Competitive_Wallboard
                 MenuLogo = "",
                 PrefixHeader = "BRIVOLIA Competitive Wallboard"
             });
+            MySettings.ConnectionString = builder.Configuration.GetConnectionString("ConnectionString")!; // the older pages' settings
             builder.Services.AddSingleton<Services.WallboardServiceLibrary>();
             builder.Services.AddSingleton<Services.DataAccess>();
             builder.Services.AddSingleton<Services.IDataAccess>(services => services.GetRequiredService<Services.DataAccess>());
