@@ -1,4 +1,9 @@
+using _BRIVOLIA_Competitive_Wallboard.Data;
+using _BRIVOLIA_Competitive_Wallboard.Hubs;
+using _BRIVOLIA_Competitive_Wallboard.Services;
 using Microsoft.Data.SqlClient;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace BRIVOLIACompetitiveWallboard.Tests
@@ -60,6 +65,27 @@ UPDATE CallLogSummary SET PhoneStatus = 'Connected' WHERE Extension = '105';");
             Assert.Equal((0, 5, 9), ((int)daily["OutboundCallsDay"], (int)daily["OutboundCallsWeek"], (int)daily["OutboundCallsMonth"]));
             Assert.Equal((0, 0, 9), ((int)weekly["OutboundCallsDay"], (int)weekly["OutboundCallsWeek"], (int)weekly["OutboundCallsMonth"]));
             Assert.Equal((0, 0, 0), ((int)monthly["OutboundCallsDay"], (int)monthly["OutboundCallsWeek"], (int)monthly["OutboundCallsMonth"]));
+        }
+    
+        [Fact]
+        public async Task StatisticsRefreshUpdatesTheQueueFiguresToo()
+        {
+            var (settings, dataAccess, dbAccess) = standIns.NewServices();
+            Assert.True(new ServerWallBoardRelay(null, new WallboardServiceLibrary(settings, dataAccess, dbAccess), dbAccess).SetupRelay());
+            await standIns.ExecuteAsync(@"
+DELETE FROM [Exporter].dbo.callcent_queuecalls WHERE q_num = '808';
+IF NOT EXISTS (SELECT 1 FROM [Exporter].dbo.queues WHERE dn = '808') INSERT INTO [Exporter].dbo.queues (dn, display_name) VALUES ('808', 'Refresh Queue');
+INSERT INTO [Exporter].dbo.callcent_queuecalls (q_num, time_start, time_end, ts_waiting, ts_servicing, call_history_id, from_userpart, to_dn, reason_noanswercode)
+VALUES ('808', DATEADD(MINUTE, -3, SYSDATETIMEOFFSET()), DATEADD(MINUTE, -2, SYSDATETIMEOFFSET()), '00:00:05', '00:00:50', 'q808-1', '+4930999', '101', 0);");
+            await dbAccess.InsertQueueCallLogSummary("808", "Refresh Queue");
+            var services = new ServiceCollection().AddSingleton<IConfiguration>(standIns.Configuration).AddDbContext<WallboardDbContext>().BuildServiceProvider();
+            var updater = new WallboardUpdaterService(services, dbAccess, settings);
+
+            await updater.StartAsync(CancellationToken.None);
+            string answered = await standIns.WaitForValueAsync("SELECT AnsweredCalls FROM QueueCallLogSummary WHERE QueueNumber = '808'", "1");
+            await updater.StopAsync(CancellationToken.None);
+
+            Assert.Equal("1", answered);
         }
     }
 }
