@@ -21,7 +21,7 @@ namespace VoIPToys.Common.Extensions
         {
             try
             {
-                using var command = new SqlCommand($"SELECT [SettingValue] FROM {TableName(table)} WHERE [SettingID] = @SettingID", connection);
+                using var command = new SqlCommand("SELECT [SettingValue] FROM [settings] WHERE [SettingID] = @SettingID", connection);
                 command.Parameters.AddWithValue("@SettingID", settingId);
                 if (connection.State != System.Data.ConnectionState.Open)
                     connection.Open();
@@ -44,8 +44,8 @@ namespace VoIPToys.Common.Extensions
         {
             try
             {
-                using var command = new SqlCommand($"UPDATE {TableName(table)} SET [SettingValue] = @SettingValue WHERE [SettingID] = @SettingID; " +
-                    $"IF @@ROWCOUNT = 0 INSERT INTO {TableName(table)} ([SettingID], [SettingValue]) VALUES (@SettingID, @SettingValue);", connection);
+                using var command = new SqlCommand("UPDATE [settings] SET [SettingValue] = @SettingValue WHERE [SettingID] = @SettingID; " +
+                    "IF @@ROWCOUNT = 0 INSERT INTO [settings] ([SettingID], [SettingValue]) VALUES (@SettingID, @SettingValue);", connection);
                 command.Parameters.AddWithValue("@SettingID", settingId);
                 command.Parameters.AddWithValue("@SettingValue", (object)value ?? System.DBNull.Value);
                 if (connection.State != System.Data.ConnectionState.Open)
@@ -57,11 +57,6 @@ namespace VoIPToys.Common.Extensions
                 if (!keepConnectionOpen)
                     connection.Close();
             }
-        }
-
-        private static string TableName(WhichSettingsTable table)
-        {
-            return "[settings]";
         }
     }
 }
