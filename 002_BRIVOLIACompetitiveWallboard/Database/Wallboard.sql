@@ -724,7 +724,7 @@ END
 GO
 
 -- The old queue page (BRIVOLIA-Quaveria-Wallboard DataAccess.GetAllQueueData_Info): one row per queue listed in
--- @QueueNumbers (comma list of queue numbers), with today's figures from QueueCalls_Day, the live figures from
+-- @QueueNumbers (comma list of queue numbers; empty: every queue), with today's figures from QueueCalls_Day, the live figures from
 -- vw_QueueAgentSummary_Info, and the SLA threshold from the AnsweredSLA setting (seconds, default 20).
 --   HandledCalls = answered (Status 1), LostCalls = abandoned (Status 0), DayTotalCalls = all legs of today,
 --   AverageWaitTime = 'hh:mm:ss' over the ended legs, AnsweredWithinSLA = answered with WaitTime <= threshold,
@@ -774,7 +774,7 @@ BEGIN
         FROM dbo.QueueCalls_Day d
         GROUP BY d.QueueNumber
     ) c ON c.QueueNumber = q.QueueNumber
-    WHERE CHARINDEX(N',' + q.QueueNumber + N',', @List) > 0
+    WHERE @List = N',,' OR CHARINDEX(N',' + q.QueueNumber + N',', @List) > 0
     ORDER BY q.QueueNumber;
 END
 GO

@@ -707,7 +707,7 @@ namespace DevExpress.Blazor
                 string.IsNullOrEmpty(Width) ? null : "width:" + Width));
             builder.OpenComponent<CascadingValue<DxDropDownBox>>(4);
             builder.AddComponentParameter(5, "Value", this);
-            builder.AddComponentParameter(6, "IsFixed", true);
+            builder.AddComponentParameter(6, "IsFixed", false); // not fixed: the input box redraws with the box
             builder.AddComponentParameter(7, "ChildContent", (RenderFragment)(b =>
             {
                 b.OpenElement(0, "div");

@@ -25,6 +25,9 @@ namespace BRIVOLIACompetitiveWallboard.Tests
 
         public StandIns()
         {
+            // the addresses the code names, pointed at this machine as Program.cs points them
+            LanvoLix.Licensing.LanvoLixLicenseManager.RouteProbeAddress = Configuration["Licensing:RouteProbeAddress"]!;
+            WallboardServiceLibrary.ProductVersionsUrl = Configuration["Updater:ProductVersionsUrl"]!;
             string configuration = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).Parent!.Name;
             string Output(string project) => Path.Combine(Root, "stubs", project, "bin", configuration, "net10.0");
             var sql = new SqlConnectionStringBuilder(ConnectionString);

@@ -166,11 +166,12 @@ namespace _BRIVOLIA_Competitive_Wallboard
                 PrireDorDnsName = builder.Configuration["AppSettings:PrireDorDnsName"]!,
                 PrireDorPort = builder.Configuration.GetValue<int>("AppSettings:PrireDorPort"),
                 ApiVersion = builder.Configuration["AppSettings:ApiVersion"]!,
-                // the look of the header until Branding saves its own (as SiteSettingsController.ResetChanges has it)
+                // the look of the header until Branding saves its own (as SiteSettingsController.ResetChanges has it; logo and header text as the Branding tab's reset)
                 GradientTop = "#594ae2",
                 GradientBottom = "#594ae2",
                 GridColor = "#594ae2",
-                MenuLogo = "",
+                MenuLogo = "Images/LanvoLix.png",
+                HeaderClientText = "BRIVOLIA",
                 PrefixHeader = "BRIVOLIA Competitive Wallboard"
             });
             MySettings.ConnectionString = builder.Configuration.GetConnectionString("ConnectionString")!; // the older pages' settings
