@@ -14,7 +14,7 @@
 -- and is not part of this script.
 --
 -- Tables follow the PBX's own tables (part 001: Models/cdroutput.cs, callcent_queuecalls.cs, cl_calls.cs,
--- cl_participants.cs, cl_party_info.cs, PrireDor.Models/Table/cl_segments.cs); the users and queues are those of
+-- cl_participants.cs, cl_party_info.cs); the users and queues are those of
 -- the relay stand-in (stubs/Relay/phonesystem.json). Times are UTC.
 --
 -- Run it inside the database that ExporterDatabaseName / ExporterConnectionString name (the script neither creates
@@ -187,24 +187,6 @@ CREATE TABLE dbo.cl_participants
     billing_duration TIME(7) NULL,
     recording_url    NVARCHAR(500) NULL,
     billing_group    NVARCHAR(100) NULL
-);
-GO
-
-IF OBJECT_ID(N'dbo.cl_segments', N'U') IS NULL
-CREATE TABLE dbo.cl_segments
-(
-    id              INT NOT NULL CONSTRAINT PK_cl_segments PRIMARY KEY,
-    call_id         INT NOT NULL,
-    seq_order       INT NOT NULL,
-    seq_group       INT NOT NULL,
-    src_part_id     INT NOT NULL,
-    dst_part_id     INT NOT NULL,
-    start_time      DATETIME NOT NULL,
-    end_time        DATETIME NOT NULL,
-    type            INT NOT NULL,
-    action_id       INT NOT NULL,
-    action_party_id INT NULL,
-    call_history_id NVARCHAR(100) NULL
 );
 GO
 

@@ -8,7 +8,6 @@ namespace PrireDor.RelayStandIn;
 public sealed class PhoneSystemData
 {
     public string Version { get; set; } = "20.0";
-    public string FullVersion { get; set; } = "20.0.0.0";
     public string PublicKey { get; set; } = "";
     public string AiVoiceExtension { get; set; } = "";
     public List<string> Profiles { get; set; } = new();

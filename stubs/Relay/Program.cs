@@ -107,7 +107,6 @@ api.MapPost("/ProductLicense", async (HttpContext ctx) =>
 // ---------------------------------------------------------------- PBX information
 
 api.MapGet("/Get3CXVersion", () => Json(pbx.Data.Version));
-api.MapGet("/Get3CXFullVersion", () => Json(pbx.Data.FullVersion));
 api.MapGet("/GetParameterByName/{name}", (string name) =>
     pbx.GetParameter(name) is { } p ? Json(p) : Results.NotFound());
 api.MapGet("/GetLanvoLixAIVoiceExtension", () =>

@@ -189,7 +189,7 @@ public sealed partial class Session
         if (cmd == TokenWriter.CMD_INSERT && t.IdentityCol != null && count > 0)
         {
             var id = Scalar("SELECT last_insert_rowid()", null);
-            if (id is long l) { LastIdentity = l; f.ScopeIdentity = l; }
+            if (id is long l) { f.ScopeIdentity = l; }
         }
         Done(f, cmd, count, true);
     }
@@ -497,7 +497,7 @@ public sealed partial class Session
                 var (rr, n) = RunDml(sql + ret, rtx.Params, ret != null);
                 count += n;
                 if (rr != null) returned.AddRange(rr);
-                if (ac.Action is InsertMergeAction && t.IdentityCol != null && n > 0 && Scalar("SELECT last_insert_rowid()", null) is long id) { LastIdentity = id; f.ScopeIdentity = id; }
+                if (ac.Action is InsertMergeAction && t.IdentityCol != null && n > 0 && Scalar("SELECT last_insert_rowid()", null) is long id) f.ScopeIdentity = id;
                 break;
             }
         }

@@ -43,7 +43,6 @@ public sealed class DbCatalog
     public readonly Dictionary<string, ModuleDef> Modules = new(StringComparer.OrdinalIgnoreCase);
     public TableDef Table(string n) => TablesByName.TryGetValue(n, out var t) ? t : null;
     public ModuleDef Module(string n) => Modules.TryGetValue(n, out var m) ? m : null;
-    public IEnumerable<TableDef> Tables() => TablesByName.Values;
     public IEnumerable<(string name, char kind)> Objects() => TablesByName.Values.Select(t => (t.Name, 'U')).Concat(Modules.Values.Select(m => (m.Name, m.Kind)));
 }
 
@@ -119,15 +118,6 @@ public sealed class Engine
         return Register(name, path, id);
     }
 
-    public void DropDb(string name)
-    {
-        var d = GetDb(name) ?? throw new SqlError(3701, 11, $"Cannot drop the database '{name}', because it does not exist or you do not have permission.");
-        _dbs.TryRemove(d.Name, out _);
-        SaveIds();
-        SqliteConnection.ClearAllPools();
-        try { File.Delete(d.Path); File.Delete(d.Path + "-wal"); File.Delete(d.Path + "-shm"); } catch { }
-    }
-
     public static int ObjectId(string db, string name)
     {
         unchecked
@@ -192,7 +182,6 @@ public sealed partial class Session : IDisposable
     public bool NoCount, FmtOnly;
     public long RowCount;
     public int LastError;
-    public long? LastIdentity;
     bool _holdsGate;
     readonly HashSet<int> _attached = new();
     readonly Dictionary<string, TableDef> _temps = new(StringComparer.OrdinalIgnoreCase);
@@ -390,7 +379,7 @@ public sealed partial class Session : IDisposable
             TranCount = 0; E.InvalidateCatalogs();
         }
         foreach (var n in _temps.Keys.ToList()) DropTemp(n);
-        CurrentDb = LoginDb; NoCount = false; FmtOnly = false; RowCount = 0; LastIdentity = null;
+        CurrentDb = LoginDb; NoCount = false; FmtOnly = false; RowCount = 0;
         LeaveGate();
     }
 

@@ -207,7 +207,6 @@ public sealed partial class Session
         {
             NoCount = nocount;
             foreach (var t in f.TempTablesCreated) DropTemp(t);
-            if (f.ScopeIdentity != null) LastIdentity = f.ScopeIdentity;
         }
         return (ret, f.Vars);
     }
@@ -397,10 +396,7 @@ public sealed partial class Session
             case PrintStatement s: Info(Conv.ValueText(Eval(s.Expression, f, out _)) ?? ""); return;
             case BeginTransactionStatement: BeginTran(); return;
             case CommitTransactionStatement: CommitTran(); return;
-            case RollbackTransactionStatement s: RollbackTran(s.Name?.Identifier?.Value ?? s.Name?.Value); return;
-            case SaveTransactionStatement s:
-                if (TranCount == 0) throw new SqlError(628, 16, "Cannot issue SAVE TRANSACTION when there is no active transaction.");
-                Exec("SAVEPOINT " + Tx.Q(s.Name?.Identifier?.Value ?? s.Name?.Value ?? "sp")); return;
+            case RollbackTransactionStatement: RollbackTran(); return;
             case UseStatement s:
                 {
                     var db = E.GetDb(s.DatabaseName.Value) ?? throw new SqlError(911, 16, $"Database '{s.DatabaseName.Value}' does not exist. Make sure that the name is entered correctly.");
@@ -416,14 +412,6 @@ public sealed partial class Session
                     Attach(d);
                     return;
                 }
-            case DropDatabaseStatement s:
-                foreach (var id in s.Databases)
-                {
-                    if (E.GetDb(id.Value) == null && s.IsIfExists) continue;
-                    if (E.GetDb(id.Value) is DbInfo dd && _attached.Contains(dd.Id)) { try { Exec($"DETACH DATABASE \"{dd.Alias}\""); } catch { } _attached.Remove(dd.Id); }
-                    E.DropDb(id.Value);
-                }
-                return;
             case InsertBulkStatement s: PrepareBulk(s, f); return;
             case SetOnOffStatement: case SetTransactionIsolationLevelStatement: case SetCommandStatement: case SetTextSizeStatement: case SetRowCountStatement:
             case CreateIndexStatement: case DropIndexStatement: case AlterIndexStatement: case CreateStatisticsStatement: case UpdateStatisticsStatement:
@@ -515,13 +503,9 @@ public sealed partial class Session
         }
     }
 
-    public void RollbackTran(string savepoint = null)
+    public void RollbackTran()
     {
         if (TranCount == 0) throw new SqlError(3903, 16, "The ROLLBACK TRANSACTION request has no corresponding BEGIN TRANSACTION.");
-        if (savepoint != null)
-        {
-            try { Exec("ROLLBACK TO " + Tx.Q(savepoint)); E.InvalidateCatalogs(); return; } catch { }
-        }
         try { Exec("ROLLBACK"); } catch { }
         TranCount = 0;
         E.InvalidateCatalogs();
@@ -529,7 +513,7 @@ public sealed partial class Session
         Out?.EnvBytes(10, null, BitConverter.GetBytes(TranId));
     }
 
-    /// <summary>TM_BEGIN_XACT (5), TM_COMMIT_XACT (7), TM_ROLLBACK_XACT (8), TM_SAVE_XACT (9).</summary>
+    /// <summary>TM_BEGIN_XACT (5), TM_COMMIT_XACT (7), TM_ROLLBACK_XACT (8).</summary>
     public void TransactionManager(int req, TdsReader r)
     {
         try
@@ -543,14 +527,13 @@ public sealed partial class Session
                     case 7:
                     case 8:
                         {
-                            string name = r.BVarChar();
+                            r.BVarChar();
                             int flags = r.Remaining > 0 ? r.U8() : 0;
                             if (req == 7) { while (TranCount > 1) TranCount--; CommitTran(); }
-                            else RollbackTran(string.IsNullOrEmpty(name) ? null : name);
+                            else RollbackTran();
                             if ((flags & 1) != 0) { r.U8(); if (r.Remaining > 0) r.BVarChar(); BeginTran(); }
                             break;
                         }
-                    case 9: { string name = r.BVarChar(); Exec("SAVEPOINT " + Tx.Q(name)); break; }
                     default: throw new SqlError(50000, 16, $"Transaction manager request {req} is not supported by the stand-in.");
                 }
             }

@@ -157,12 +157,9 @@ public static class Functions
         Reg(s, "tsql_floor", a => a[0] == null ? null : a[0] is long l ? l : Math.Floor(D(a[0])));
         Reg(s, "tsql_ceiling", a => a[0] == null ? null : a[0] is long l ? l : Math.Ceiling(D(a[0])));
         Reg(s, "tsql_power", a => a[0] == null || a[1] == null ? null : L(a[2]) == 1 ? (object)(long)Math.Pow(D(a[0]), D(a[1])) : Math.Pow(D(a[0]), D(a[1])));
-        Reg(s, "tsql_sqrt", a => a[0] == null ? null : Math.Sqrt(D(a[0])));
-        Reg(s, "tsql_rand", a => Random.Shared.NextDouble(), false);
         Reg(s, "tsql_newid", a => Guid.NewGuid().ToString("D").ToUpperInvariant(), false);
         Reg(s, "tsql_isnumeric", a => a[0] switch { null => 0L, long or double => 1L, string str => double.TryParse(str.Trim(), NumberStyles.Any, CultureInfo.InvariantCulture, out _) ? 1L : 0L, _ => 0L });
         Reg(s, "tsql_isdate", a => a[0] is string str && Conv.TryParseDate(str, out _, out _) ? 1L : 0L);
-        Reg(s, "tsql_split_json", a => a[0] == null ? "[]" : System.Text.Json.JsonSerializer.Serialize(S(a[0]).Split(S(a[1]) ?? ",")));
         Reg(s, "tsql_serverproperty", a => (S(a[0]) ?? "").ToLowerInvariant() switch
         {
             "productversion" => "16.0.4100.0", "productlevel" => "RTM", "edition" => "Developer Edition (64-bit)", "engineedition" => "3",
@@ -173,13 +170,6 @@ public static class Functions
         Reg(s, "tsql_object_name", a => a[0] == null ? null : s.E.AllDbs().SelectMany(d => s.Catalog(d).Objects().Select(o => (d, o.name))).Where(x => Engine.ObjectId(x.d.Name, x.name) == L(a[0])).Select(x => x.name).FirstOrDefault(), false);
         Reg(s, "tsql_db_id", a => s.E.GetDb(S(a[0]))?.Id is int id ? (long)id : null, false);
         Reg(s, "tsql_db_name", a => a[0] == null ? null : s.E.GetDbById(L(a[0]))?.Name, false);
-        Reg(s, "tsql_ident_current", a =>
-        {
-            var t = s.Catalog(s.CurrentDb).Table(S(a[0])?.Split('.').Last().Trim('[', ']') ?? "");
-            if (t == null) return null;
-            var raw = t.SqlName[(t.SqlName.IndexOf('.') + 1)..].Trim('"');
-            return s.Scalar($"SELECT seq FROM \"{t.Db.Alias}\".sqlite_sequence WHERE name = $n", new() { ["$n"] = raw });
-        }, false);
         s.Conn.CreateFunction<object>("tsql_udf", (object[] a) =>
         {
             try { return s.CallFunction(S(a[0]), S(a[1]), a.Skip(2).Select(N).ToArray()) ?? DBNull.Value; }

@@ -235,7 +235,6 @@ public sealed partial class Tx
             case "@@TRANCOUNT": return S.TranCount.ToString(CultureInfo.InvariantCulture);
             case "@@ERROR": return S.LastError.ToString(CultureInfo.InvariantCulture);
             case "@@SPID": t = SqlType.SmallInt; return S.Spid.ToString(CultureInfo.InvariantCulture);
-            case "@@IDENTITY": t = SqlType.Decimal(38, 0); return S.LastIdentity?.ToString(CultureInfo.InvariantCulture) ?? "NULL";
             case "@@FETCH_STATUS": return "-1";
             case "@@NESTLEVEL": return F.Depth.ToString(CultureInfo.InvariantCulture);
             case "@@VERSION": t = SqlType.NVarChar(300); return Lit("Microsoft SQL Server 2022 (stand-in) - 16.0.4100.0 (X64)");
@@ -431,10 +430,8 @@ public sealed partial class Tx
             case "FLOOR": case "CEILING":
                 { var l = Args(out var ts); t = ts[0]?.Kind == K.Decimal ? SqlType.Decimal(ts[0].Precision, 0) : ts[0]; return $"tsql_{name.ToLowerInvariant()}({l[0]})"; }
             case "POWER": { var l = Args(out var ts); t = ts[0]?.Kind == K.Decimal ? ts[0] : ts[0] != null && ts[0].IsInteger ? ts[0] : SqlType.Float; return $"tsql_power({l[0]}, {l[1]}, {(t.IsInteger ? 1 : 0)})"; }
-            case "SQRT": { var l = Args(out _); t = SqlType.Float; return $"tsql_sqrt({l[0]})"; }
             case "NEWID": t = SqlType.Guid; return "tsql_newid()";
             case "SCOPE_IDENTITY": t = SqlType.Decimal(38, 0); return S.ScopeIdentity(F)?.ToString(CultureInfo.InvariantCulture) ?? "NULL";
-            case "IDENT_CURRENT": { var l = Args(out _); t = SqlType.Decimal(38, 0); return $"tsql_ident_current({l[0]})"; }
             case "OBJECT_ID": { var l = Args(out _); t = SqlType.Int; return $"tsql_object_id({l[0]}, {(l.Count > 1 ? l[1] : "NULL")}, {Lit(F.Db.Name)})"; }
             case "OBJECT_NAME": { var l = Args(out _); t = SqlType.NVarChar(128); return $"tsql_object_name({l[0]}, {Lit(F.Db.Name)})"; }
             case "DB_ID": { var l = Args(out _); t = SqlType.SmallInt; return l.Count == 0 ? F.Db.Id.ToString(CultureInfo.InvariantCulture) : $"tsql_db_id({l[0]})"; }
@@ -457,9 +454,6 @@ public sealed partial class Tx
             case "ERROR_STATE": t = SqlType.Int; return F.CaughtError?.State.ToString(CultureInfo.InvariantCulture) ?? "NULL";
             case "ERROR_LINE": t = SqlType.Int; return F.CaughtError != null ? "1" : "NULL";
             case "ERROR_PROCEDURE": t = SqlType.NVarChar(128); return Lit(F.CaughtError != null ? F.ProcName : null);
-            case "XACT_STATE": t = SqlType.SmallInt; return S.TranCount > 0 ? "1" : "0";
-            case "RAND": t = SqlType.Float; return "tsql_rand()";
-            case "PI": t = SqlType.Float; return "3.141592653589793";
             case "COLLATIONPROPERTY": t = SqlType.NVarChar(128); return "NULL";
             case "HAS_PERMS_BY_NAME": Args(out _); t = SqlType.Int; return "1";
             case "QUOTENAME": { var l = Args(out _); t = SqlType.NVarChar(258); return $"tsql_quotename({l[0]}, {(l.Count > 1 ? l[1] : "'['")})"; }

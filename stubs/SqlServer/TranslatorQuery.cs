@@ -205,7 +205,7 @@ public sealed partial class Tx
                 {
                     var l = FromRef(qj.FirstTableReference, sc);
                     var r = FromRef(qj.SecondTableReference, sc);
-                    var kind = qj.QualifiedJoinType switch { QualifiedJoinType.LeftOuter => "LEFT JOIN", QualifiedJoinType.RightOuter => "RIGHT JOIN", QualifiedJoinType.FullOuter => "FULL JOIN", _ => "INNER JOIN" };
+                    var kind = qj.QualifiedJoinType switch { QualifiedJoinType.LeftOuter => "LEFT JOIN", QualifiedJoinType.RightOuter => "RIGHT JOIN", QualifiedJoinType.Inner => "INNER JOIN", _ => throw new SqlError(102, 15, $"The stand-in does not support the join '{Text(qj)}'.") };
                     return $"{l} {kind} {r} ON {B(qj.SearchCondition, sc)}";
                 }
             case JoinParenthesisTableReference jp: return "(" + FromRef(jp.Join, sc) + ")";
@@ -250,15 +250,7 @@ public sealed partial class Tx
                 }
             case SchemaObjectFunctionTableReference sf:
                 {
-                    var fname = sf.SchemaObject.BaseIdentifier.Value;
-                    if (fname.Equals("STRING_SPLIT", StringComparison.OrdinalIgnoreCase))
-                    {
-                        var alias = sf.Alias?.Value ?? NewAlias("s");
-                        var cols = new List<OutCol> { new("value", SqlType.NVarChar(4000)) };
-                        sc.Sources.Add(new Source { Alias = alias, SqlAlias = alias, Cols = cols });
-                        return $"(SELECT \"value\" FROM json_each(tsql_split_json({E(sf.Parameters[0], sc)}, {E(sf.Parameters[1], sc)}))) AS {Q(alias)}";
-                    }
-                    throw new SqlError(208, 16, $"Invalid object name '{fname}'.");
+                    throw new SqlError(208, 16, $"Invalid object name '{sf.SchemaObject.BaseIdentifier.Value}'.");
                 }
         }
         throw new SqlError(102, 15, $"The stand-in does not support the table source '{Text(tr)}'.");
@@ -325,7 +317,7 @@ public sealed partial class Tx
         string schema = so.SchemaIdentifier?.Value;
         var db = !string.IsNullOrEmpty(so.DatabaseIdentifier?.Value) ? S.E.GetDb(so.DatabaseIdentifier.Value) : F.Db;
         if (db == null) throw new SqlError(208, 16, $"Invalid object name '{Text(so)}'.");
-        if (schema != null && (schema.Equals("sys", StringComparison.OrdinalIgnoreCase) || schema.Equals("INFORMATION_SCHEMA", StringComparison.OrdinalIgnoreCase)))
+        if (schema != null && schema.Equals("sys", StringComparison.OrdinalIgnoreCase))
         {
             var (sql, cols) = SystemView(schema, name, db);
             sc.Sources.Add(new Source { Alias = alias, SqlAlias = alias, Cols = cols });
@@ -356,7 +348,7 @@ public sealed partial class Tx
         throw new SqlError(208, 16, $"Invalid object name '{Text(so)}'.");
     }
 
-    // ------------------------------------------------------------------ sys.* and INFORMATION_SCHEMA
+    // ------------------------------------------------------------------ sys.*
     (string sql, List<OutCol> cols) SystemView(string schema, string name, DbInfo db)
     {
         var cols = new List<OutCol>(); var rows = new List<object[]>();
@@ -371,46 +363,6 @@ public sealed partial class Tx
             case "sys.time_zone_info":
                 cols.AddRange(new[] { new OutCol("name", SqlType.NVarChar(128)), new OutCol("current_utc_offset", SqlType.NVarChar(6)), new OutCol("is_currently_dst", SqlType.Bit) });
                 foreach (var (zn, tz) in TimeZones.All()) { var off = tz.GetUtcOffset(DateTime.UtcNow); rows.Add(new object[] { zn, Conv.OffText(off), tz.IsDaylightSavingTime(DateTime.UtcNow) ? 1L : 0L }); }
-                break;
-            case "sys.schemas":
-                cols.AddRange(new[] { new OutCol("name", SqlType.NVarChar(128)), new OutCol("schema_id", SqlType.Int), new OutCol("principal_id", SqlType.Int) });
-                rows.Add(new object[] { "dbo", 1L, 1L }); rows.Add(new object[] { "sys", 4L, 4L }); rows.Add(new object[] { "INFORMATION_SCHEMA", 3L, 3L });
-                break;
-            case "sys.tables": case "sys.objects": case "sys.procedures": case "sys.views": case "sys.all_objects":
-                cols.AddRange(new[] { new OutCol("name", SqlType.NVarChar(128)), new OutCol("object_id", SqlType.Int), new OutCol("schema_id", SqlType.Int), new OutCol("type", SqlType.NVarChar(2)), new OutCol("type_desc", SqlType.NVarChar(60)), new OutCol("create_date", SqlType.DateTime), new OutCol("modify_date", SqlType.DateTime), new OutCol("is_ms_shipped", SqlType.Bit) });
-                foreach (var o in cat.Objects())
-                {
-                    string type = o.kind switch { 'U' => "U", 'P' => "P", 'V' => "V", _ => "FN" };
-                    if (n == "sys.tables" && type != "U" || n == "sys.procedures" && type != "P" || n == "sys.views" && type != "V") continue;
-                    string desc = type switch { "U" => "USER_TABLE", "P" => "SQL_STORED_PROCEDURE", "V" => "VIEW", _ => "SQL_SCALAR_FUNCTION" };
-                    rows.Add(new object[] { o.name, (long)Engine.ObjectId(db.Name, o.name), 1L, type, desc, Conv.DtText(db.Created), Conv.DtText(db.Created), 0L });
-                }
-                break;
-            case "sys.columns": case "sys.all_columns":
-                cols.AddRange(new[] { new OutCol("object_id", SqlType.Int), new OutCol("name", SqlType.NVarChar(128)), new OutCol("column_id", SqlType.Int), new OutCol("max_length", SqlType.SmallInt), new OutCol("precision", SqlType.TinyInt), new OutCol("scale", SqlType.TinyInt), new OutCol("is_nullable", SqlType.Bit), new OutCol("is_identity", SqlType.Bit), new OutCol("system_type_id", SqlType.TinyInt), new OutCol("user_type_id", SqlType.Int) });
-                foreach (var t in cat.Tables())
-                    for (int i = 0; i < t.Cols.Count; i++)
-                    {
-                        var c = t.Cols[i];
-                        rows.Add(new object[] { (long)Engine.ObjectId(db.Name, t.Name), c.Name, (long)(i + 1), (long)(c.Type.Length < 0 ? -1 : c.Type.IsUnicode ? c.Type.Length * 2 : c.Type.Length), (long)c.Type.Precision, (long)c.Type.Scale, c.Nullable ? 1L : 0L, c.Identity ? 1L : 0L, 0L, 0L });
-                    }
-                break;
-            case "information_schema.tables":
-                cols.AddRange(new[] { new OutCol("TABLE_CATALOG", SqlType.NVarChar(128)), new OutCol("TABLE_SCHEMA", SqlType.NVarChar(128)), new OutCol("TABLE_NAME", SqlType.NVarChar(128)), new OutCol("TABLE_TYPE", SqlType.VarChar(10)) });
-                foreach (var o in cat.Objects().Where(o => o.kind is 'U' or 'V')) rows.Add(new object[] { db.Name, "dbo", o.name, o.kind == 'U' ? "BASE TABLE" : "VIEW" });
-                break;
-            case "information_schema.columns":
-                cols.AddRange(new[] { new OutCol("TABLE_CATALOG", SqlType.NVarChar(128)), new OutCol("TABLE_SCHEMA", SqlType.NVarChar(128)), new OutCol("TABLE_NAME", SqlType.NVarChar(128)), new OutCol("COLUMN_NAME", SqlType.NVarChar(128)), new OutCol("ORDINAL_POSITION", SqlType.Int), new OutCol("IS_NULLABLE", SqlType.VarChar(3)), new OutCol("DATA_TYPE", SqlType.NVarChar(128)), new OutCol("CHARACTER_MAXIMUM_LENGTH", SqlType.Int), new OutCol("NUMERIC_PRECISION", SqlType.TinyInt), new OutCol("NUMERIC_SCALE", SqlType.Int), new OutCol("COLUMN_DEFAULT", SqlType.NVarChar(4000)) });
-                foreach (var t in cat.Tables())
-                    for (int i = 0; i < t.Cols.Count; i++)
-                    {
-                        var c = t.Cols[i];
-                        rows.Add(new object[] { db.Name, "dbo", t.Name, c.Name, (long)(i + 1), c.Nullable ? "YES" : "NO", c.Type.Kind.ToString().ToLowerInvariant(), c.Type.IsString ? (object)(long)c.Type.Length : null, c.Type.IsNumeric ? (object)(long)c.Type.Precision : null, c.Type.IsNumeric ? (object)(long)c.Type.Scale : null, c.Default });
-                    }
-                break;
-            case "information_schema.routines":
-                cols.AddRange(new[] { new OutCol("ROUTINE_CATALOG", SqlType.NVarChar(128)), new OutCol("ROUTINE_SCHEMA", SqlType.NVarChar(128)), new OutCol("ROUTINE_NAME", SqlType.NVarChar(128)), new OutCol("ROUTINE_TYPE", SqlType.NVarChar(20)) });
-                foreach (var o in cat.Objects().Where(o => o.kind is 'P' or 'F')) rows.Add(new object[] { db.Name, "dbo", o.name, o.kind == 'P' ? "PROCEDURE" : "FUNCTION" });
                 break;
             default:
                 throw new SqlError(208, 16, $"Invalid object name '{schema}.{name}'.");

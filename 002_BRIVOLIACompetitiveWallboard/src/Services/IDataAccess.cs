@@ -2,7 +2,6 @@ using _BRIVOLIA_Competitive_Wallboard.Data;
 using _BRIVOLIA_Competitive_Wallboard.Models;
 using Microsoft.Data.SqlClient;
 using PrireDor.Models.TcxClones;
-using System.Globalization;
 
 namespace _BRIVOLIA_Competitive_Wallboard.Services
 {
@@ -23,15 +22,10 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
         Task<Dictionary<string, string>> GetCustomStatus(string extension);
         void UpdateAgentCustomStatus();
         Task<string> AddorUpdateAgentSummaryInfo(List<Extension> extensionList, SqlConnection connection);
-        Task InsertAgentSummaryInfo(string extension, string AgentName, string presence, SqlConnection connection);
-        Task InsertCallLogSummary(string extension, string AgentName, string PresenceStatus, SqlConnection connection);
-        Task InsertCallLogSummary(SqlConnection connection, string extension, string PresenceStatus);
         Task<bool> IsExtensionExists(string extension);
         Task InsertAgentInfo(string extension, string agentName, string presence, string color, int groupId, string groupName);
         void UpdateAgentPresenceDetails(string extension, string presence, string CustomStatus);
-        void UpdateAgentStatus(string extension, string presence, string CustomStatus, string color);
         void UpdateAgentStatus(string extension, string presence, int phoneStatus, string CustomStatus, string color);
-        Task UpdateAgentPhoneStatus(string extension, string status, SqlConnection connection);
         void DeleteAgentInfo(string extension);
         Task GetMissingExtensions();
         Task AddAExtensionsToCallLogSummary();
@@ -39,7 +33,6 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
         void UpdateAgentImage(string photo, string extension, string AgentName);
         void UpdateAgentActiveStatus(string extension, string status);
         Task UpdateAgentName(string extension, string agentName);
-        Task UpdateAgentStatusDetails(AgentData DataItems, string groupName);
         #endregion Agents and custom status
 
         #region Quotas
@@ -80,28 +73,20 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
         #region Queues
         Task ModifyQueueCounters();
         Task DeleteQueueAgentsInfo(string extension, string joinQueues, List<QueueAgent> queueAgents, int departmentId, string departmentName);
-        Task<string?> GetQueueName(string queueNumber, SqlConnection connection);
         Task UpdateQueueAgents(Queue queueInfo, SqlConnection connection);
         void AddORUpdateQueueAgentInfo(string extension, string queueNumber, bool isLoggedIN, string queueName, int departmentId, string departmentName);
         void DeleteQueueInfo(string queueNumber);
-        Task UpdateQueueInfo(Queue queueInfo, SqlConnection connection);
         Task InsertQueueCallsInfo(string queueNumber, string phoneNumber, string historyIDOfTheCall, string extension);
         Task UpdateQueueCallsEndTime(string queueNumber, string historyIDOfTheCall);
         Task UpdateQueueDepartmentName(string queueNumber, int departmentId, string departmentName, string queueName);
         Task InsertQueueCallLogSummary(string queueNumber, string queueName, SqlConnection connection);
         Task DeleteQueuesInQueueCallLogSummary(Dictionary<string, string> queueInfo, SqlConnection connection);
-        Task<bool> UpdateQueueCallsEndTime_TransferExtension(string extension, string callId);
-        Task<bool> DisconnectQueueCalls(string queueNumber, string callId);
         Task<List<QueueData>> GetAllQueueData_Info(IEnumerable<QueueDisplayInfo> SelectedQueuesItems);
         Task<List<QueueDisplayInfo>> GetQueuesNamesAsync();
         #endregion Queues
 
         #region Calls and counters
-        Task UpdateCallLogInfo(string extension, string callId, string queueNumber, string PhoneNumber, bool isOutboundCall, bool isInternalCall, int HCallId, bool isTransfer, int ConnectionId, string AgentName);
-        Task UpdatedAnsweredTime(string extension, string callId, string queueNumber, string PhoneNumber, bool isOutboundCall, bool isInternalCall, int HCallId, bool isTransfer, int ConnectionId);
-        Task EndCallLogInfo(string extension, string callId, DateTime callEnd, bool IsOutBound);
         Task ClearBadData(SqlConnection connection);
-        Task ClearStuckCalls(SqlConnection connection, string HCallID);
         Task PurgeCallFromQueueAndSetAgentAvailable(SqlConnection connection, string HCallID);
         Task<bool> ModifyCounters(string type);
         Task<bool> ReCalculateCallLogData(string extGroup);
@@ -111,8 +96,6 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
 
         #region Reports
         Task<List<AgentStatusData>> extensionLists();
-        Task<IQueryable<ICallLogData>> GeCallLogData(string offset);
-        IQueryable<IAgentStatusData> GetAgentPresenceStatusData(string offset);
         Task<List<AgentStatusData>> GetAgentPresenceStatusData1(string extension);
         Task<List<CallLogData>> GeCallLogData1(string extension);
         List<CultureModel> GetAvailableCultures();
@@ -122,15 +105,12 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
         Task SaveGridColumnSettings();
         Task UpdateExtensioPreferenceData(string extension, string queueslist, string department, string ChangedValue);
         Task<List<QueueDisplayInfo>> GetExtensionPreferenceData(string extension, string department);
-        Task<int> GetExtensionPreferencesCount(string extension);
         Task<string?> GetUserLastSeenChangelogVersionAsync(string userExtension);
         Task<bool> SaveUserChangelogPreferenceAsync(string userExtension, string version, string? userDisplayName = null);
-        Task<List<UserChangelogPreference>> GetAllChangelogPreferencesAsync();
         #endregion Preferences and settings
 
         #region Dates and shifts
         Task<DateTime> GetFirstDayOfWeek(DateTime dayInWeek);
-        DateTime GetFirstDateOfWeek(DateTime dayInWeek, CultureInfo cultureInfo);
         Task<bool> Shiftenable(string shiftstart);
         #endregion Dates and shifts
     }

@@ -1,6 +1,5 @@
 using _BRIVOLIA_Competitive_Wallboard.Data;
 using _BRIVOLIA_Competitive_Wallboard.Models;
-using Microsoft.EntityFrameworkCore;
 
 namespace _BRIVOLIA_Competitive_Wallboard.Services
 {
@@ -14,10 +13,8 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
         Task UpdateQueueCallLogSummary(int sla_seconds, int exclude_dropped_before_seconds, string report_timezone);
         Task UpdateCallLogSummary(string report_timezone, string exclude_playFile, bool shift_result, string shift_startTime, string shift_endTime, bool isinternal_call, string CallDuration);
         Task<List<QueueCallLogSummary>> GetQueueCallLogSummary(IEnumerable<QueueDisplayInfo> SelectedQueuesItems);
-        DbContextOptions<WallboardDbContext> GetDbContextOptions();
         Task DeleteQueuesInQueueCallLogSummary(Dictionary<string, string> queueInfo);
         Task InsertQueueCallLogSummary(string queueNumber, string queueName);
-        Task UpdateAgentPresenceDaySplit(DateTime endTime);
         Task<IQueryable<ICallLogCdrData>> GetCallLogCdrData(DateTime periodFromLocal, DateTime periodToLocal, string timeZone);
         Task<IQueryable<IQueueCallsReportData>> GetQueueCallsReportData(DateTime startTimeLocal, DateTime endTimeLocal, string timeZone);
         Task<string> CalculateTextColorForBackground(string hexColor);
@@ -26,6 +23,5 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
         Task CreateQueueStatisticsSP(string DatabaseName);
         Task CreateExtensionCallLogReportSP(string DatabaseName);
         Task CreateQueueLogReportSP(string DatabaseName);
-        Task<bool> CheckExporterDBExists(string connectionString);
     }
 }
