@@ -36,7 +36,6 @@ namespace DevExpress.Blazor
 
         [Parameter] public object Data { get; set; }
         [Parameter] public string KeyFieldName { get; set; }
-        [Parameter] public IReadOnlyList<string> KeyFieldNames { get; set; }
         [Parameter] public RenderFragment Columns { get; set; }
         [Parameter] public RenderFragment TotalSummary { get; set; }
         [Parameter] public RenderFragment GroupSummary { get; set; }

@@ -52,13 +52,11 @@ namespace DevExpress.Blazor
         [Parameter] public string NullText { get; set; }
         [Parameter] public ListRenderMode ListRenderMode { get; set; }
         [Parameter] public DataGridFilteringMode FilteringMode { get; set; }
-        [Parameter] public DataEditorClearButtonDisplayMode ClearButtonDisplayMode { get; set; }
         [Parameter] public string InputId { get; set; }
         [Parameter] public string Id { get; set; }
         [Parameter] public bool ReadOnly { get; set; }
         [Parameter] public bool Enabled { get; set; } = true;
         [Parameter] public RenderFragment Columns { get; set; }
-        [Parameter] public RenderFragment<TData> ItemTemplate { get; set; }
 
         void IListEditorColumnOwner.AddColumn(DxListEditorColumn column)
         {
@@ -182,10 +180,8 @@ namespace DevExpress.Blazor
         [Parameter] public IEnumerable<TData> Data { get; set; }
         [Parameter] public IEnumerable<TValue> Values { get; set; }
         [Parameter] public EventCallback<IEnumerable<TValue>> ValuesChanged { get; set; }
-        [Parameter] public Expression<Func<IEnumerable<TValue>>> ValuesExpression { get; set; }
         [Parameter] public TValue Value { get; set; }
         [Parameter] public EventCallback<TValue> ValueChanged { get; set; }
-        [Parameter] public Expression<Func<TValue>> ValueExpression { get; set; }
         /// <summary>Older form: the selected data items.</summary>
         [Parameter] public IEnumerable<TData> SelectedItems { get; set; }
         [Parameter] public EventCallback<IEnumerable<TData>> SelectedItemsChanged { get; set; }
@@ -195,7 +191,6 @@ namespace DevExpress.Blazor
         [Parameter] public bool ShowCheckboxes { get; set; }
         [Parameter] public bool ShowSearchBox { get; set; }
         [Parameter] public bool ShowSelectAllCheckbox { get; set; }
-        [Parameter] public ListRenderMode ListRenderMode { get; set; }
         [Parameter] public bool Enabled { get; set; } = true;
         [Parameter] public bool ReadOnly { get; set; }
         [Parameter] public string InputId { get; set; }
@@ -339,14 +334,11 @@ namespace DevExpress.Blazor
         [Parameter] public bool TimeSectionVisible { get; set; }
         /// <summary>Older name of TimeSectionVisible.</summary>
         [Parameter] public bool ShowTimeSection { get; set; }
-        [Parameter] public string DisplayFormat { get; set; }
-        [Parameter] public string Format { get; set; }
         [Parameter] public string NullText { get; set; }
         [Parameter] public string InputId { get; set; }
         [Parameter] public string Id { get; set; }
         [Parameter] public bool ReadOnly { get; set; }
         [Parameter] public bool Enabled { get; set; } = true;
-        [Parameter] public DataEditorClearButtonDisplayMode ClearButtonDisplayMode { get; set; }
 
         private bool WithTime => TimeSectionVisible || ShowTimeSection;
 
@@ -407,9 +399,6 @@ namespace DevExpress.Blazor
         [Parameter] public EventCallback<T> TimeChanged { get; set; }
         [Parameter] public Expression<Func<T>> TimeExpression { get; set; }
         [Parameter] public string DisplayFormat { get; set; }
-        [Parameter] public string EditFormat { get; set; }
-        [Parameter] public string Format { get; set; }
-        [Parameter] public string NullText { get; set; }
         [Parameter] public string InputId { get; set; }
         [Parameter] public bool ReadOnly { get; set; }
         [Parameter] public bool Enabled { get; set; } = true;
@@ -461,8 +450,6 @@ namespace DevExpress.Blazor
         [Parameter] public Expression<Func<T>> ValueExpression { get; set; }
         [Parameter] public T MinValue { get; set; }
         [Parameter] public T MaxValue { get; set; }
-        [Parameter] public T Increment { get; set; }
-        [Parameter] public string DisplayFormat { get; set; }
         [Parameter] public string NullText { get; set; }
         [Parameter] public string InputId { get; set; }
         [Parameter] public bool ReadOnly { get; set; }
@@ -655,7 +642,6 @@ namespace DevExpress.Blazor
         [Parameter] public string Width { get; set; }
         [Parameter] public bool ReadOnly { get; set; }
         [Parameter] public bool Enabled { get; set; } = true;
-        [Parameter] public DataEditorClearButtonDisplayMode ClearButtonDisplayMode { get; set; }
         [Parameter] public RenderFragment<DropDownBoxTemplateContext> DropDownBodyTemplate { get; set; }
         [Parameter] public RenderFragment<DropDownBoxTemplateContext> EditBoxDisplayTemplate { get; set; }
 

@@ -56,7 +56,6 @@ namespace DevExpress.Blazor
         [Parameter] public IEnumerable<string> AllowedFileExtensions { get; set; }
         [Parameter] public string AcceptedFileTypes { get; set; }
         [Parameter] public bool Enabled { get; set; } = true;
-        [Parameter] public string SelectButtonText { get; set; } = "Select File";
         [Parameter] public EventCallback<IEnumerable<UploadFileInfo>> SelectedFilesChanged { get; set; }
         [Parameter] public EventCallback<FilesUploadingEventArgs> FilesUploading { get; set; }
 

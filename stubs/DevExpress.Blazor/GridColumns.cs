@@ -58,7 +58,6 @@ namespace DevExpress.Blazor
     {
         [Parameter] public bool NewButtonVisible { get; set; } = true;
         [Parameter] public bool EditButtonVisible { get; set; } = true;
-        [Parameter] public bool DeleteButtonVisible { get; set; }
         [Parameter] public RenderFragment<GridCommandColumnCellDisplayTemplateContext> CellDisplayTemplate { get; set; }
         [Parameter] public RenderFragment HeaderTemplate { get; set; }
     }
@@ -94,7 +93,6 @@ namespace DevExpress.Blazor
         [Parameter] public string ValueFieldName { get; set; }
         [Parameter] public DataGridFilteringMode FilteringMode { get; set; }
         [Parameter] public string NullText { get; set; }
-        [Parameter] public DataEditorClearButtonDisplayMode ClearButtonDisplayMode { get; set; }
 
         protected override void OnInitialized()
         {
@@ -113,9 +111,6 @@ namespace DevExpress.Blazor
         [CascadingParameter] public DxGridDataColumn Column { get; set; }
         [Parameter(CaptureUnmatchedValues = true)] public IDictionary<string, object> Attributes { get; set; }
         [Parameter] public object MinValue { get; set; }
-        [Parameter] public object MaxValue { get; set; }
-        [Parameter] public object Increment { get; set; }
-        [Parameter] public string DisplayFormat { get; set; }
 
         protected override void OnInitialized()
         {

@@ -19,7 +19,6 @@ namespace DevExpress.Blazor
         [Parameter] public string Text { get; set; }
         [Parameter] public string IconCssClass { get; set; }
         [Parameter] public ButtonRenderStyle RenderStyle { get; set; } = ButtonRenderStyle.Primary;
-        [Parameter] public ButtonRenderStyleMode RenderStyleMode { get; set; }
         [Parameter] public bool Enabled { get; set; } = true;
         [Parameter] public string NavigateUrl { get; set; }
         [Parameter] public string Target { get; set; }
@@ -121,7 +120,6 @@ namespace DevExpress.Blazor
         [Parameter] public bool Enabled { get; set; } = true;
         [Parameter] public bool Visible { get; set; } = true;
         [Parameter] public string NavigateUrl { get; set; }
-        [Parameter] public ButtonRenderStyle RenderStyle { get; set; }
         [Parameter] public EventCallback<MouseEventArgs> Click { get; set; }
         [Parameter] public RenderFragment<IToolbarItemInfo> Template { get; set; }
         [Parameter] public RenderFragment ChildContent { get; set; }
@@ -365,7 +363,6 @@ namespace DevExpress.Blazor
         [Parameter] public EventCallback<bool> ExpandedChanged { get; set; }
         [Parameter] public bool Visible { get; set; } = true;
         [Parameter] public bool Enabled { get; set; } = true;
-        [Parameter] public string IconCssClass { get; set; }
         [Parameter] public RenderFragment<IAccordionItemInfo> HeaderTextTemplate { get; set; }
         [Parameter] public RenderFragment<IAccordionItemInfo> HeaderTemplate { get; set; }
         [Parameter] public RenderFragment<IAccordionItemInfo> ContentTemplate { get; set; }
@@ -580,7 +577,6 @@ namespace DevExpress.Blazor
     public class DxFormLayout : DxComponentBase
     {
         [Parameter] public RenderFragment ChildContent { get; set; }
-        [Parameter] public string CaptionPosition { get; set; }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -601,7 +597,6 @@ namespace DevExpress.Blazor
         [Parameter] public int ColSpanSm { get; set; }
         [Parameter] public int ColSpanXs { get; set; }
         [Parameter] public bool Visible { get; set; } = true;
-        [Parameter] public bool BeginRow { get; set; }
         [Parameter] public RenderFragment<object> ChildContent { get; set; }
         [Parameter] public RenderFragment<object> Template { get; set; }
 
@@ -637,7 +632,6 @@ namespace DevExpress.Blazor
         [Parameter] public bool ApplyBackgroundShading { get; set; }
         [Parameter] public bool IndicatorAreaVisible { get; set; } = true;
         [Parameter] public string Text { get; set; } = "Loading...";
-        [Parameter] public string PositionTarget { get; set; }
         [Parameter] public RenderFragment ChildContent { get; set; }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -678,8 +672,6 @@ namespace DevExpress.Blazor
         [Parameter] public VerticalEdge VerticalAlignment { get; set; } = VerticalEdge.Bottom;
         [Parameter] public TimeSpan DisplayTime { get; set; } = TimeSpan.FromSeconds(5);
         [Parameter] public string Width { get; set; }
-        [Parameter] public ToastThemeMode ThemeMode { get; set; }
-        [Parameter] public ToastRenderStyle RenderStyle { get; set; }
 
         protected override void OnInitialized()
         {
