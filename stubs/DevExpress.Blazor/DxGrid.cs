@@ -59,7 +59,6 @@ namespace DevExpress.Blazor
         [Parameter] public EventCallback<GridItemsDroppedEventArgs> ItemsDropped { get; set; }
         [Parameter] public bool KeyboardNavigationEnabled { get; set; }
         [Parameter] public int PageSize { get; set; } = 10;
-        [Parameter] public int PageIndex { get; set; }
         [Parameter] public EventCallback<int> PageIndexChanged { get; set; }
         [Parameter] public bool PageSizeSelectorAllRowsItemVisible { get; set; }
         [Parameter] public int[] PageSizeSelectorItems { get; set; }
@@ -73,7 +72,6 @@ namespace DevExpress.Blazor
         [Parameter] public bool ShowGroupPanel { get; set; }
         [Parameter] public bool TextWrapEnabled { get; set; } = true;
         [Parameter] public bool ValidationEnabled { get; set; }
-        [Parameter] public bool VirtualScrollingEnabled { get; set; }
         [Parameter] public IReadOnlyList<object> SelectedDataItems { get; set; }
         [Parameter] public EventCallback<IReadOnlyList<object>> SelectedDataItemsChanged { get; set; }
 
@@ -85,10 +83,6 @@ namespace DevExpress.Blazor
             {
                 if (p.Name.Equals(nameof(SelectedDataItems), StringComparison.OrdinalIgnoreCase))
                     _selected = ((IEnumerable<object>)p.Value)?.ToList() ?? new List<object>();
-                else if (p.Name.Equals(nameof(PageIndex), StringComparison.OrdinalIgnoreCase))
-                {
-                    _pageIndex = (int)p.Value;
-                }
             }
             return base.SetParametersAsync(parameters);
         }
@@ -178,7 +172,7 @@ namespace DevExpress.Blazor
 
         private int EffectivePageSize()
         {
-            if (ShowAllRows || VirtualScrollingEnabled) return 0;
+            if (ShowAllRows) return 0;
             return _pageSizeChoice ?? (PageSize > 0 ? PageSize : 10);
         }
 

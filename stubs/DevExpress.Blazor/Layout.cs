@@ -185,12 +185,10 @@ namespace DevExpress.Blazor
         [Parameter] public EventCallback<bool> VisibleChanged { get; set; }
         [Parameter] public string HeaderText { get; set; }
         [Parameter] public string BodyText { get; set; }
-        [Parameter] public string FooterText { get; set; }
         [Parameter] public RenderFragment<IPopupElementInfo> HeaderTemplate { get; set; }
         [Parameter] public RenderFragment<IPopupElementInfo> BodyContentTemplate { get; set; }
         [Parameter] public RenderFragment<IPopupElementInfo> FooterContentTemplate { get; set; }
         [Parameter] public RenderFragment ChildContent { get; set; }
-        [Parameter] public bool ShowHeader { get; set; } = true;
         [Parameter] public bool ShowFooter { get; set; }
         [Parameter] public bool ShowCloseButton { get; set; } = true;
         [Parameter] public bool CloseOnEscape { get; set; } = true;
@@ -241,7 +239,7 @@ namespace DevExpress.Blazor
             builder.AddEventStopPropagationAttribute(11, "onclick", true);
             if (CloseOnEscape) builder.AddAttribute(12, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, OnKeyDown));
 
-            if (ShowHeader && (HeaderTemplate != null || !string.IsNullOrEmpty(HeaderText) || ShowCloseButton))
+            if (HeaderTemplate != null || !string.IsNullOrEmpty(HeaderText) || ShowCloseButton)
             {
                 builder.OpenElement(13, "div");
                 builder.AddAttribute(14, "class", Join(" ", "dxbl-popup-header", HeaderCssClass));
@@ -288,7 +286,6 @@ namespace DevExpress.Blazor
                 builder.AddAttribute(36, "class", Join(" ", "dxbl-popup-footer", FooterCssClass));
                 builder.AddAttribute(37, "style", "padding:8px 12px; display:flex; justify-content:flex-end; gap:6px");
                 if (FooterContentTemplate != null) builder.AddContent(38, FooterContentTemplate(this));
-                else builder.AddContent(39, FooterText);
                 builder.CloseElement();
             }
             builder.CloseElement();
@@ -460,7 +457,6 @@ namespace DevExpress.Blazor
         [Parameter] public int SelectedIndex { get; set; }
         [Parameter] public EventCallback<int> SelectedIndexChanged { get; set; }
         [Parameter] public RenderFragment ChildContent { get; set; }
-        [Parameter] public EventCallback<TabClickEventArgs> TabClick { get; set; }
 
         public override Task SetParametersAsync(ParameterView parameters)
         {
@@ -491,7 +487,6 @@ namespace DevExpress.Blazor
             int index = IndexOf(tab);
             var args = new TabClickEventArgs(index, e);
             await tab.Click.InvokeAsync(args);
-            await TabClick.InvokeAsync(args);
             if (index != _active)
             {
                 _active = index;
@@ -593,9 +588,6 @@ namespace DevExpress.Blazor
         [Parameter] public string Caption { get; set; }
         [Parameter] public string CaptionCssClass { get; set; }
         [Parameter] public int ColSpanMd { get; set; }
-        [Parameter] public int ColSpanLg { get; set; }
-        [Parameter] public int ColSpanSm { get; set; }
-        [Parameter] public int ColSpanXs { get; set; }
         [Parameter] public bool Visible { get; set; } = true;
         [Parameter] public RenderFragment<object> ChildContent { get; set; }
         [Parameter] public RenderFragment<object> Template { get; set; }
@@ -603,8 +595,7 @@ namespace DevExpress.Blazor
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             if (!Visible) return;
-            var cols = Join(" ", ColSpanXs > 0 ? "col-" + ColSpanXs : "col-12", ColSpanSm > 0 ? "col-sm-" + ColSpanSm : null,
-                ColSpanMd > 0 ? "col-md-" + ColSpanMd : null, ColSpanLg > 0 ? "col-lg-" + ColSpanLg : null);
+            var cols = Join(" ", "col-12", ColSpanMd > 0 ? "col-md-" + ColSpanMd : null);
             builder.OpenElement(0, "div");
             AddRootAttributes(builder, "dxbl-fl-item mb-2 " + cols);
             if (!string.IsNullOrEmpty(Caption))
