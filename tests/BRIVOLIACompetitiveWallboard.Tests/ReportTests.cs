@@ -28,12 +28,12 @@ namespace BRIVOLIACompetitiveWallboard.Tests
             return page;
         }
 
-        /// <summary>The grid row that holds the text, as column caption -> cell text.</summary>
-        private static Dictionary<string, string> Row<T>(IRenderedComponent<T> page, string text) where T : IComponent
+        /// <summary>The grid's rows as the user reads them: column caption -> cell text.</summary>
+        private static List<Dictionary<string, string>> Rows<T>(IRenderedComponent<T> page) where T : IComponent
         {
             var captions = page.FindAll("th.dxbl-grid-header-cell").Select(h => h.TextContent.Trim()).ToList();
-            var row = page.FindAll("tr.dxbl-grid-data-row").Single(r => r.TextContent.Contains(text));
-            return captions.Zip(row.QuerySelectorAll("td.dxbl-grid-data-cell").Select(c => c.TextContent.Trim())).ToDictionary(p => p.First, p => p.Second);
+            return page.FindAll("tr.dxbl-grid-data-row").Select(row => captions.Zip(row.QuerySelectorAll("td.dxbl-grid-data-cell").Select(c => c.TextContent.Trim()))
+                .ToDictionary(p => p.First, p => p.Second)).ToList();
         }
 
         [Fact]
@@ -52,10 +52,49 @@ namespace BRIVOLIACompetitiveWallboard.Tests
 
             page.WaitForAssertion(() =>
             {
-                var answered = Row(page, "+4989500100");
-                var unanswered = Row(page, "+4930500100");
+                var answered = Rows(page).Single(r => r["Phone Number"] == "+4989500100");
+                var unanswered = Rows(page).Single(r => r["Phone Number"] == "+4930500100");
                 Assert.Equal(("100", "Anna Berger", "Outbound", "Answered"), (answered["Extension"], answered["Agent Name"], answered["Direction"], answered["Status"]));
                 Assert.Equal(("100", "Anna Berger", "Inbound", "Unanswered"), (unanswered["Extension"], unanswered["Agent Name"], unanswered["Direction"], unanswered["Status"]));
+            }, TimeSpan.FromSeconds(10));
+        }
+
+        [Fact]
+        public async Task AgentStatusReportShowsThePresencePeriodThatARelayChangeEnded()
+        {
+            await standIns.StartedListenerAsync();
+            const string last = "SELECT TOP 1 PreviousStatus FROM AgentPresenceStatus WHERE Extension = '101' ORDER BY Id DESC";
+            await standIns.ControlAsync("extensions/101/presence", "{\"profile\":\"Away\"}");
+            await standIns.WaitForValueAsync(last, "Available");
+            await standIns.ControlAsync("extensions/101/presence", "{\"profile\":\"Available\"}");
+            await standIns.WaitForValueAsync(last, "Away");
+            using var context = new PageContext(standIns, await standIns.StartedListenerAsync());
+
+            var page = await AppliedReportAsync<AgentStatusReportGrid>(context);
+
+            page.WaitForAssertion(() => Assert.Contains(Rows(page), r => r["Extension"] == "101" && r["Agent Name"] == "Bruno Keller" && r["BRIVOLIA Status"] == "Away"), TimeSpan.FromSeconds(10));
+        }
+
+        [Fact]
+        public async Task QueueCallLogReportShowsAnAnsweredAndAnAbandonedQueueCall()
+        {
+            await standIns.StartedListenerAsync();
+            string answered = (string)JObject.Parse(await standIns.ControlAsync("calls", "{\"from\":\"+4930600100\",\"to\":\"800\",\"agent\":\"100\"}"))["callId"];
+            await standIns.ControlAsync($"calls/{answered}/answer");
+            await standIns.ControlAsync($"calls/{answered}/end");
+            string abandoned = (string)JObject.Parse(await standIns.ControlAsync("calls", "{\"from\":\"+4930600200\",\"to\":\"800\"}"))["callId"];
+            await standIns.ControlAsync($"calls/{abandoned}/end");
+            await standIns.WaitForValueAsync("SELECT COUNT(*) FROM [Exporter].dbo.callcent_queuecalls WHERE from_userpart IN ('+4930600100', '+4930600200')", "2");
+            using var context = new PageContext(standIns, await standIns.StartedListenerAsync());
+
+            var page = await AppliedReportAsync<QueueCallLogReportsGrid>(context);
+
+            page.WaitForAssertion(() =>
+            {
+                var taken = Rows(page).Single(r => r["From User"] == "+4930600100");
+                var lost = Rows(page).Single(r => r["From User"] == "+4930600200");
+                Assert.Equal(("800", "100", "1"), (taken["Queue Number"], taken["To DN"], taken["Answered"]));
+                Assert.Equal(("800", "", "0"), (lost["Queue Number"], lost["To DN"], lost["Answered"]));
             }, TimeSpan.FromSeconds(10));
         }
     }
