@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using _BRIVOLIA_Competitive_Wallboard.Data;
 using _BRIVOLIA_Competitive_Wallboard.Pages;
 using _BRIVOLIA_Competitive_Wallboard.Settings;
@@ -129,6 +130,53 @@ namespace BRIVOLIACompetitiveWallboard.Tests
             var layout = context.Render<MainLayout>(parameters => parameters.Add(l => l.Body, body => { body.OpenComponent<License>(0); body.CloseComponent(); }));
 
             layout.WaitForAssertion(() => Assert.Contains("License Information", layout.Markup));
+        }
+
+        [Fact]
+        public async Task LogsTabListsALogFileNewestFirstAndItsHelpIconShowsTheHelp()
+        {
+            // the folder the page reads: Logs beside the running program
+            string folder = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule!.FileName)!, "Logs");
+            bool made = !Directory.Exists(folder);
+            string name = $"log-test-{Guid.NewGuid():N}.txt";
+            Directory.CreateDirectory(folder);
+            File.WriteAllLines(Path.Combine(folder, name), new[] { "2026-12-09 08:00:00.000 +00:00 [INF] Wallboard started", "2026-12-09 09:30:00.000 +00:00 [ERR] Relay connection lost" });
+            try
+            {
+                using var context = await NewContextAsync();
+                context.SignIn("103", "103 David Moreau", new Role_Preferences { roleName = "managers", wallboard = true, queues = true, settings = true, reports = true, logs = true });
+                var page = context.Render<Logs>();
+
+                page.WaitForAssertion(() => Assert.Contains(page.FindAll("#cbOverview option"), o => o.TextContent == name), TimeSpan.FromSeconds(10));
+                page.Find("#cbOverview").Change(page.FindAll("#cbOverview option").Single(o => o.TextContent == name).GetAttribute("value"));
+                page.WaitForAssertion(() => Assert.Equal(new[] { "ERR Relay connection lost", "INF Wallboard started" },
+                    page.FindAll("tr.dxbl-grid-data-row").Select(r => r.QuerySelectorAll("td")[1].TextContent.Trim() + " " + r.QuerySelectorAll("td")[3].TextContent.Trim())), TimeSpan.FromSeconds(10));
+                page.Find("img[title=Help]").Click();
+                Assert.Contains("Limitations of Exporting Logs", page.Markup);
+            }
+            finally
+            {
+                File.Delete(Path.Combine(folder, name));
+                if (made)
+                    Directory.Delete(folder);
+            }
+        }
+
+        [Fact]
+        public async Task AboutPagesAndTheSupportPopupShowTheProductVersion()
+        {
+            using var context = await NewContextAsync();
+            context.SignIn("103", "103 David Moreau", new Role_Preferences { roleName = "managers", wallboard = true, queues = true, settings = true, reports = true, logs = true });
+            string version = "Version: " + ProjectConstants.ProductVersionNumber;
+
+            var about = context.Render<About>();
+            var aboutLogin = context.Render<AboutLogin>();
+            var layout = context.Render<MainLayout>();
+            layout.FindAll("img[title=Support]").First().Click();
+
+            Assert.Contains(version, about.Find(".card-body").TextContent);
+            Assert.Contains(version, aboutLogin.Find(".card-body").TextContent);
+            layout.WaitForAssertion(() => Assert.Contains(layout.FindAll("[role=dialog]"), popup => popup.TextContent.Contains("Support Hours") && popup.TextContent.Contains("Version:" + ProjectConstants.ProductVersionNumber)));
         }
     }
 }
