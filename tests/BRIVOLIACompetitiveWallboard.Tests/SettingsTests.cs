@@ -1,0 +1,64 @@
+using _BRIVOLIA_Competitive_Wallboard.Controllers;
+using _BRIVOLIA_Competitive_Wallboard.Data;
+using _BRIVOLIA_Competitive_Wallboard.Pages;
+using _BRIVOLIA_Competitive_Wallboard.Settings;
+using _BRIVOLIA_Competitive_Wallboard.Shared;
+using Bunit;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace BRIVOLIACompetitiveWallboard.Tests
+{
+    /// <summary>The Settings tab's grid columns and branding, and the agent photos it serves, seen where the wallboard shows them.</summary>
+    [Collection("stand-ins")]
+    public class SettingsTests
+    {
+        private readonly StandIns standIns;
+
+        public SettingsTests(StandIns standIns) => this.standIns = standIns;
+
+        private async Task<PageContext> SignedInContextAsync()
+        {
+            var context = new PageContext(standIns, await standIns.StartedListenerAsync());
+            context.SignIn("103", "103 David Moreau", new Role_Preferences { roleName = "managers", wallboard = true, queues = true, settings = true, reports = true, logs = true });
+            return context;
+        }
+
+        [Fact]
+        public async Task AppliedBrandingReachesTheLayoutsHeader()
+        {
+            using var context = await SignedInContextAsync();
+            var branding = context.Render<SiteSettings>();
+
+            branding.Find("input.dxbl-text-edit").Change("Northwind");
+            branding.FindAll(".dxbl-dropdown-toggle")[0].Click();
+            branding.FindAll(".dxbl-color-palette").Last().QuerySelector("[title='#C00000']")!.Click();
+            branding.FindAll(".dxbl-dropdown-toggle")[1].Click();
+            branding.FindAll(".dxbl-color-palette").Last().QuerySelector("[title='#0070C0']")!.Click();
+            branding.FindAll("button").First(b => b.TextContent.Trim() == "Apply").Click();
+            var layout = context.Render<MainLayout>();
+
+            layout.WaitForAssertion(() =>
+            {
+                Assert.Equal("Northwind Competitive Wallboard", layout.Find(".toolbar-center-text").TextContent.Trim());
+                Assert.Contains("background: linear-gradient(to bottom, #C00000 20%, #0070C0 80%)", layout.Markup);
+            });
+        }
+
+        [Fact]
+        public void AgentPhotoIsServedByNameAndAMissingNameIsNotFound()
+        {
+            var settings = standIns.NewSettings();
+            var photo = new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 1, 2, 3 };
+            Directory.CreateDirectory(Path.Combine(settings.FileLocationPath, "Agent"));
+            File.WriteAllBytes(Path.Combine(settings.FileLocationPath, "Agent", "anna-berger.png"), photo);
+            var images = new ImageController(standIns.Configuration, settings);
+
+            var served = Assert.IsType<FileContentResult>(images.GetImage("anna-berger.png"));
+            Assert.Equal(photo, served.FileContents);
+            Assert.Equal("image/png", served.ContentType);
+            Assert.IsType<NotFoundResult>(images.GetImage("nobody.png"));
+        }
+    }
+}
