@@ -152,7 +152,7 @@ namespace BRIVOLIACompetitiveWallboard.Tests
                 page.WaitForAssertion(() => Assert.Equal(new[] { "ERR Relay connection lost", "INF Wallboard started" },
                     page.FindAll("tr.dxbl-grid-data-row").Select(r => r.QuerySelectorAll("td")[1].TextContent.Trim() + " " + r.QuerySelectorAll("td")[3].TextContent.Trim())), TimeSpan.FromSeconds(10));
                 page.Find("img[title=Help]").Click();
-                Assert.Contains("Limitations of Exporting Logs", page.Markup);
+                page.WaitForAssertion(() => Assert.Contains("Limitations of Exporting Logs", page.Markup));
             }
             finally
             {
