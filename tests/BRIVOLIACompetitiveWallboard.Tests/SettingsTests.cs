@@ -60,5 +60,26 @@ namespace BRIVOLIACompetitiveWallboard.Tests
             Assert.Equal("image/png", served.ContentType);
             Assert.IsType<NotFoundResult>(images.GetImage("nobody.png"));
         }
+
+        [Fact]
+        public async Task SavedGridColumnsAreWhatTheWallboardShowsForTheDepartment()
+        {
+            using var context = await SignedInContextAsync();
+            context.Services.GetRequiredService<IUserSettings>().QueueryStringExtGroupName = "Support";
+            var columns = context.Render<GridColumnSettings>();
+            IReadOnlyList<AngleSharp.Dom.IElement> Shown() => columns.FindAll("[role=listbox]")[1].QuerySelectorAll("[role=option]").ToList();
+            columns.WaitForAssertion(() => Assert.Equal(new[] { "Photo", "Extension", "Agent Name" }, Shown().Take(3).Select(o => o.TextContent)), TimeSpan.FromSeconds(10));
+
+            Shown().Single(o => o.TextContent == "Photo").Click();
+            columns.Find("button[title='Move Left']").Click();
+            columns.WaitForAssertion(() => Assert.Equal(new[] { "Extension", "Agent Name" }, Shown().Take(2).Select(o => o.TextContent)));
+            Shown().Single(o => o.TextContent == "Agent Name").Click();
+            columns.Find("button[title='Move Up']").Click();
+            await standIns.WaitForValueAsync("SELECT LEFT(VisibleItems, 20) FROM UserPreference WHERE ExtGroup = 'Support'", "Agent Name,Extension");
+            var wallboard = context.Render<Wallboard>();
+
+            wallboard.WaitForAssertion(() => Assert.Equal(new[] { "Agent Name", "Extension" }, wallboard.FindAll("thead tr:first-child th").Take(2).Select(th => th.TextContent.Trim())), TimeSpan.FromSeconds(10));
+            Assert.DoesNotContain("Photo", wallboard.FindAll("thead th").Select(th => th.TextContent.Trim()));
+        }
     }
 }
