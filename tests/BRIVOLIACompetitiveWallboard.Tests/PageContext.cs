@@ -54,6 +54,10 @@ namespace BRIVOLIACompetitiveWallboard.Tests
             Session.Values["Role_Preferences"] = JsonSerializer.Serialize(roles);
         }
 
+        /// <summary>The README's try-it login: extension 103, a manager with every tab.</summary>
+        public void SignInAsManager() =>
+            SignIn("103", "103 David Moreau", new Role_Preferences { roleName = "managers", wallboard = true, queues = true, settings = true, reports = true, logs = true });
+
         private sealed class HostEnvironment : IWebHostEnvironment
         {
             public string WebRootPath { get; set; } = Path.Combine(StandIns.Root, "002_BRIVOLIACompetitiveWallboard", "wwwroot");

@@ -78,7 +78,7 @@ namespace BRIVOLIACompetitiveWallboard.Tests
         public async Task SignOutReturnsToTheLoginPage()
         {
             using var context = await NewContextAsync();
-            context.SignIn("103", "103 David Moreau", new Role_Preferences { roleName = "managers", wallboard = true, queues = true, settings = true, reports = true, logs = true });
+            context.SignInAsManager();
             var layout = context.Render<MainLayout>();
 
             layout.FindAll("[title=Logout]").Last().Click();
@@ -109,7 +109,7 @@ namespace BRIVOLIACompetitiveWallboard.Tests
         public async Task QueuesTabShowsTheQueuesTheLoginPreparedForTheAgent()
         {
             using var context = await NewContextAsync();
-            context.SignIn("103", "103 David Moreau", new Role_Preferences { roleName = "managers", wallboard = true, queues = true, settings = true, reports = true, logs = true });
+            context.SignInAsManager();
             context.Services.GetRequiredService<IUserSettings>().VisibleExtensionGroupList = "Sales,Support";
             var login = context.Render<_BRIVOLIA_Competitive_Wallboard.Pages.Index>();
             await login.Instance.InsertQueuesandDepartments("103");
@@ -124,7 +124,7 @@ namespace BRIVOLIACompetitiveWallboard.Tests
         public async Task APageOfItsOwnRendersInsideTheLayout()
         {
             using var context = await NewContextAsync();
-            context.SignIn("103", "103 David Moreau", new Role_Preferences { roleName = "managers", wallboard = true, queues = true, settings = true, reports = true, logs = true });
+            context.SignInAsManager();
             context.Services.GetRequiredService<NavigationManager>().NavigateTo("/License");
 
             var layout = context.Render<MainLayout>(parameters => parameters.Add(l => l.Body, body => { body.OpenComponent<License>(0); body.CloseComponent(); }));
@@ -144,7 +144,7 @@ namespace BRIVOLIACompetitiveWallboard.Tests
             try
             {
                 using var context = await NewContextAsync();
-                context.SignIn("103", "103 David Moreau", new Role_Preferences { roleName = "managers", wallboard = true, queues = true, settings = true, reports = true, logs = true });
+                context.SignInAsManager();
                 var page = context.Render<Logs>();
 
                 page.WaitForAssertion(() => Assert.Contains(page.FindAll("#cbOverview option"), o => o.TextContent == name), TimeSpan.FromSeconds(10));
@@ -166,7 +166,7 @@ namespace BRIVOLIACompetitiveWallboard.Tests
         public async Task AboutPagesAndTheSupportPopupShowTheProductVersion()
         {
             using var context = await NewContextAsync();
-            context.SignIn("103", "103 David Moreau", new Role_Preferences { roleName = "managers", wallboard = true, queues = true, settings = true, reports = true, logs = true });
+            context.SignInAsManager();
             string version = "Version: " + ProjectConstants.ProductVersionNumber;
 
             var about = context.Render<About>();

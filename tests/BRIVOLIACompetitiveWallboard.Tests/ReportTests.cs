@@ -1,5 +1,4 @@
 using System.Globalization;
-using _BRIVOLIA_Competitive_Wallboard.Data;
 using _BRIVOLIA_Competitive_Wallboard.Pages;
 using Bunit;
 using Microsoft.AspNetCore.Components;
@@ -19,7 +18,7 @@ namespace BRIVOLIACompetitiveWallboard.Tests
         /// <summary>Renders the report as a signed-in manager, widens its dates to a day either side and applies them; returns the grid's rows.</summary>
         private async Task<IRenderedComponent<T>> AppliedReportAsync<T>(PageContext context) where T : IComponent
         {
-            context.SignIn("103", "103 David Moreau", new Role_Preferences { roleName = "managers", wallboard = true, queues = true, settings = true, reports = true, logs = true });
+            context.SignInAsManager();
             var page = context.Render<T>();
             page.WaitForElements("input[type=datetime-local]", TimeSpan.FromSeconds(10));
             page.FindAll("input[type=datetime-local]")[0].Change(DateTime.Now.AddDays(-1).ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture));

@@ -1,5 +1,4 @@
 using _BRIVOLIA_Competitive_Wallboard.Controllers;
-using _BRIVOLIA_Competitive_Wallboard.Data;
 using _BRIVOLIA_Competitive_Wallboard.Pages;
 using _BRIVOLIA_Competitive_Wallboard.Settings;
 using _BRIVOLIA_Competitive_Wallboard.Shared;
@@ -21,7 +20,7 @@ namespace BRIVOLIACompetitiveWallboard.Tests
         private async Task<PageContext> SignedInContextAsync()
         {
             var context = new PageContext(standIns, await standIns.StartedListenerAsync());
-            context.SignIn("103", "103 David Moreau", new Role_Preferences { roleName = "managers", wallboard = true, queues = true, settings = true, reports = true, logs = true });
+            context.SignInAsManager();
             return context;
         }
 
