@@ -58,7 +58,7 @@ namespace BRIVOLIACompetitiveWallboard.Tests
         public void SignInAsManager() =>
             SignIn("103", "103 David Moreau", new Role_Preferences { roleName = "managers", wallboard = true, queues = true, settings = true, reports = true, logs = true });
 
-        private sealed class HostEnvironment : IWebHostEnvironment
+        internal sealed class HostEnvironment : IWebHostEnvironment
         {
             public string WebRootPath { get; set; } = Path.Combine(StandIns.Root, "002_BRIVOLIACompetitiveWallboard", "wwwroot");
             public IFileProvider WebRootFileProvider { get; set; } = new NullFileProvider();

@@ -1,5 +1,6 @@
 using _BRIVOLIA_Competitive_Wallboard.Controllers;
 using _BRIVOLIA_Competitive_Wallboard.Pages;
+using _BRIVOLIA_Competitive_Wallboard.Services;
 using _BRIVOLIA_Competitive_Wallboard.Settings;
 using _BRIVOLIA_Competitive_Wallboard.Shared;
 using Bunit;
@@ -58,6 +59,24 @@ namespace BRIVOLIACompetitiveWallboard.Tests
             Assert.Equal(photo, served.FileContents);
             Assert.Equal("image/png", served.ContentType);
             Assert.IsType<NotFoundResult>(images.GetImage("nobody.png"));
+        }
+
+        [Fact]
+        public void UploadedFileIsWrittenIntoTheWebRoot()
+        {
+            var webRoot = Directory.CreateTempSubdirectory("wwwroot").FullName;
+            var content = new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 4, 5, 6 };
+            try
+            {
+                new FileUploadController(new PageContext.HostEnvironment { WebRootPath = webRoot })
+                    .Post(new UploadedFile { FileName = "upl2.png", FileContent = content });
+
+                Assert.Equal(content, File.ReadAllBytes(Path.Combine(webRoot, "upl2.png")));
+            }
+            finally
+            {
+                Directory.Delete(webRoot, true);
+            }
         }
 
         [Fact]

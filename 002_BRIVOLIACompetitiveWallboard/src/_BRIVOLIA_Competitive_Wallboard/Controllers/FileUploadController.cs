@@ -19,7 +19,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Controllers
         [HttpPost]
         public void Post(UploadedFile uploadedFile)
         {
-            var saveImagePath = env.WebRootPath + "\\" + Path.GetFileName(uploadedFile.FileName);
+            var saveImagePath = Path.Combine(env.WebRootPath, Path.GetFileName(uploadedFile.FileName));
             var newFile = System.IO.File.Create(saveImagePath);
             newFile.Write(uploadedFile.FileContent, 0, uploadedFile.FileContent.Length);
             newFile.Close();
