@@ -24,5 +24,5 @@ wait_for_port 14330; wait_for_port 7260; wait_for_port 7270
 
 echo "Open http://127.0.0.1:7250/"
 # From its output folder, where its settings are and where the Logs page looks for the log files; its web root
-# (wwwroot) must be a folder from the first start, for api/FileUpload and the agent photos.
+# (wwwroot) must be a folder from the first start, for api/FileUpload.
 cd 002_BRIVOLIACompetitiveWallboard/bin/Debug/net10.0 && mkdir -p wwwroot && ASPNETCORE_ENVIRONMENT=Development ./BRIVOLIA_Competitive_Wallboard
