@@ -98,7 +98,7 @@ public sealed partial class Session
         Out.Done(0xFE, (last ? 0 : TokenWriter.DONE_MORE) | (error ? TokenWriter.DONE_ERROR : 0) | (TranCount > 0 ? TokenWriter.DONE_INXACT : 0), TokenWriter.CMD_EXEC, 0);
     }
 
-    static string[] SplitName(string name)
+    internal static string[] SplitName(string name)
     {
         var parts = new List<string>(); var sb = new StringBuilder(); bool br = false;
         foreach (var ch in name)

@@ -321,18 +321,10 @@ public static class Functions
     static object ObjectId(Session s, string name, string type, string curDb)
     {
         if (name == null) return null;
-        var parts = new List<string>(); var sb = new StringBuilder(); bool br = false;
-        foreach (var ch in name)
-        {
-            if (ch == '[' && !br) { br = true; continue; }
-            if (ch == ']' && br) { br = false; continue; }
-            if (ch == '.' && !br) { parts.Add(sb.ToString()); sb.Clear(); continue; }
-            sb.Append(ch);
-        }
-        parts.Add(sb.ToString());
+        var parts = Session.SplitName(name);
         var n = parts[^1].Trim();
         if (n.StartsWith('#')) return s.GetTemp(n) != null ? (object)(long)Engine.ObjectId("tempdb", n) : null;
-        var db = parts.Count >= 3 && parts[0].Length > 0 ? s.E.GetDb(parts[0]) : s.E.GetDb(curDb);
+        var db = parts.Length >= 3 && parts[0].Length > 0 ? s.E.GetDb(parts[0]) : s.E.GetDb(curDb);
         if (db == null) return null;
         var cat = s.Catalog(db);
         char kind;

@@ -38,10 +38,5 @@ namespace PrireDor.Shared
             await TryInitialConnect(connection);
         }
 
-        public async Task DisposeConnection()
-        {
-            await connection.DisposeAsync();
-        }
-
     }
 }
