@@ -13,7 +13,7 @@ using System.Timers;
 
 namespace _BRIVOLIA_Competitive_Wallboard.Pages
 {
-    public partial class QueueSettings : ComponentBase
+    public partial class QueueSettings : ComponentBase, IDisposable
     {
         #region Variables & Instantiations
         private int FontSize = 15;
@@ -58,14 +58,14 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                     {
                         RefreshIntervalEnable = true;
                     });
-                    await hubConnection.StartAsync();
                     InitTimer();
+                    await hubConnection.StartAsync();
                 }
                 await base.OnAfterRenderAsync(firstRender);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                _log.Error("Page: QueueSettings.razor; Method:OnAfterRenderAsync() : " + ex.Message);
             }
         }
         #endregion
@@ -164,6 +164,16 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
         }
         #endregion
         #region Refresh Queues Page
+
+        public async void Dispose()
+        {
+            queuestimer?.Stop();
+            queuestimer?.Dispose();
+            if (hubConnection is not null)
+            {
+                await hubConnection.DisposeAsync();
+            }
+        }
 
         void InitTimer()
         {
@@ -508,6 +518,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                     catch (Exception ex)
                     {
                         _log.Error("Page: QueueSettings.razor; Method:ReloadQueueDetailsFrom3CX() : " + ex.Message);
+                        return false;
                     }
                     finally
                     {
