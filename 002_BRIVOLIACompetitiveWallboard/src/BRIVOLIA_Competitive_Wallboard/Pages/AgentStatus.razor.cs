@@ -313,6 +313,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                 try
                 {
                     GroupMessage = await _dataAccess.GetGroupMessage(groupName);
+                    await InvokeAsync(StateHasChanged);
 
                 }
                 catch (Exception ex)
@@ -375,7 +376,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                 GetGroupMessage();
                 var authState = await AuthenticationStateProvider.GetAuthenticationStateAsync();
                 this.Login = authState.User;
-                string LoggedInUsername = Login.Identity.Name.Substring(0, Login.Identity.Name.IndexOf(" ")).ToString();
+                string LoggedInUsername = Login.Identity.Name.IndexOf(" ") >= 0 ? Login.Identity.Name.Substring(0, Login.Identity.Name.IndexOf(" ")).ToString() : Login.Identity.Name;
                 string[] GroupListData = _mySettings.VisibleExtensionGroupList.Split(',');
                 List<string> GroupList = new List<string>();
                 if (_mySettings.RestrictDpEnable == "True")
@@ -855,14 +856,34 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                 Directory.CreateDirectory(serverPath ?? "");
             }
             selectedFiles = e.GetMultipleFiles(10);
-            foreach (var file in selectedFiles)
+            try
             {
-                var stream = file.OpenReadStream(512000);
-                var path = Path.Combine(_mySettings.FileLocationPath, "Agent", file.Name).Safe() ?? "";
-                FileStream fs = File.Create(path);
-                await stream.CopyToAsync(fs);
-                stream.Close();
-                fs.Close();
+                foreach (var file in selectedFiles)
+                {
+                    var path = Path.Combine(_mySettings.FileLocationPath, "Agent", file.Name).Safe() ?? "";
+                    try
+                    {
+                        using (var stream = file.OpenReadStream(512000))
+                        using (FileStream fs = File.Create(path))
+                        {
+                            await stream.CopyToAsync(fs);
+                            stream.Close();
+                            fs.Close();
+                        }
+                    }
+                    catch
+                    {
+                        if (File.Exists(path))
+                        {
+                            File.Delete(path);
+                        }
+                        throw;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                _log.Error(string.Format("Page Name: AgentStatus.razor.cs; Method: OnInputFileChange(), ERROR: '{0}'", ex.Message));
             }
             FileList();
             selectedFiles = null;
