@@ -17,7 +17,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
 {
     [Layout(typeof(Shared.MainLayout))]
     [Route("/Queuesold")]
-    public class Queues : ComponentBase
+    public class Queues : ComponentBase, IDisposable
     {
 
         readonly ILogger _log = Log.ForContext<Queues>();
@@ -201,6 +201,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                 catch (Exception ex)
                 {
                     _log.Error("Page: Queues.razor.cs; Method:ReloadQueueDetailsFrom3CX() : " + ex.Message);
+                    return false;
                 }
                 finally
                 {
@@ -551,13 +552,14 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                         RefreshIntervalEnable = true;
                     });
 
-                    await hubConnection.StartAsync();
                     InitTimer();
+                    await hubConnection.StartAsync();
                 }
                 await base.OnAfterRenderAsync(firstRender);
             }
             catch (Exception ex)
             {
+                _log.Error("Page: Queues.razor.cs; Method:OnAfterRenderAsync() : " + ex.Message);
             }
         }
         protected async Task<bool> RefreshQueuesPage()
