@@ -23,7 +23,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
         private NavigationManager _NavManager { get; set; }
 
         string LoginUser;
-        protected override async void OnInitialized()
+        protected override async Task OnInitializedAsync()
         {
             // Check if the user is logged in
             string storedLoginExtension = await sessionStorage.GetItemAsync<string>("LoginExtension");
@@ -98,7 +98,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                 TextHeaderColor = "#594ae2";
             }
             await InvokeAsync(StateHasChanged);
-            base.OnInitialized();
+            await base.OnInitializedAsync();
         }
 
         public IBrowserFile uploadedFile { get; set; }
