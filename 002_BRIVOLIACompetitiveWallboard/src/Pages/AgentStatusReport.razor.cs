@@ -306,6 +306,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                     doc.Add(ptinttable);
                     wri.CloseStream = false;
                     doc.Close();
+                    fs.Close();
                     reg_state = 2;
                     string filepathaurl = Downloadpath + "\\" + filename;
                     Task.Run(() => { return Save(filename, filepathaurl); });
@@ -518,7 +519,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                     // first write out the columns for the file
                     for (int k = 0; k < tbl.Columns.Count; k++)
                     {
-                        sw.Write(tbl.Columns[k].ToString().ToUpper() + ",\t");
+                        sw.Write(tbl.Columns[k].ToString().ToUpper() + "\t");
                     }
 
                     sw.WriteLine();
@@ -550,7 +551,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                                         int days = ts.Days;
                                         if (days > 0)
                                         {
-                                            cellValue = $"{days} d";
+                                            cellValue = $"{days} d {ts:hh\\:mm\\:ss}";
                                         }
                                         else
                                         {
@@ -558,7 +559,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                                         }
 
                                     }
-                                    else
+                                    else if (!cellValue.Contains("d"))
                                     {
                                         cellValue = $"0 d {cellValue}";
                                     }
