@@ -323,7 +323,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                     }
                     else
                     {
-                        _navigationManager.NavigateTo("/Wallboard");
+                        navigatepage = "/Wallboard";
                         await sessionStorage.SetItemAsync<int>("ActiveTabIndex", 0);
                     }
                 }
