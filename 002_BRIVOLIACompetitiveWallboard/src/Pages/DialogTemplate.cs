@@ -132,7 +132,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
 
       protected override void OnInitialized()
       {
-        ShowCloseButton = MudDialog.Options.CloseButton!.Value;
+        ShowCloseButton = MudDialog.Options.CloseButton ?? false;
       }
     }
 }
