@@ -413,7 +413,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
             __builder.AddAttribute(182, "class", "form-control");
             __builder.AddAttribute(183, "bind", "");
             __builder.AddAttribute(184, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, OnSelectExtGroup));
-            foreach (string group in objExtGroupInfo)
+            foreach (string group in objExtGroupInfo ?? Enumerable.Empty<string>())
             {
                 __builder.OpenElement(185, "option");
                 __builder.AddAttribute(186, "value", group);
@@ -494,7 +494,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
             bool byTalkTime = SortBy == "Talk Time";
             RenderRadio(__builder, 278, "1", "rdrDayCalls", "Day Calls", byDayCalls, () => RadbtnSortByClicked(1), "<label for=\"1\">Calls&nbsp;&nbsp;</label>");
             RenderRadio(__builder, 287, "2", "rdrDayCalls", "Talk Time", byTalkTime, () => RadbtnSortByClicked(2), "<label for=\"2\">Talk Time &nbsp;&nbsp;</label>");
-            RenderRadio(__builder, 295, "3", "rdrDayCalls", "Agent", !byDayCalls && !byTalkTime, () => RadbtnSortByClicked(3), "<label for=\"2\">Agent</label>");
+            RenderRadio(__builder, 295, "3", "rdrDayCalls", "Agent", !byDayCalls && !byTalkTime, () => RadbtnSortByClicked(3), "<label for=\"3\">Agent</label>");
             __builder.CloseElement();
             __builder.CloseElement();
 
@@ -718,7 +718,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
             builder.OpenRegion(sequence);
             builder.OpenElement(0, "input");
             builder.AddAttribute(1, "type", "radio");
-            builder.AddAttribute(2, "id", id);
+            builder.AddAttribute(2, "id", name + id);
             builder.AddAttribute(3, "name", name);
             if (title != null)
                 builder.AddAttribute(4, "title", title);
@@ -726,7 +726,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
             builder.AddAttribute(6, "value", value);
             builder.AddAttribute(7, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, onClick));
             builder.CloseElement();
-            builder.AddMarkupContent(8, labelMarkup);
+            builder.AddMarkupContent(8, labelMarkup.Replace("<label for=\"", "<label for=\"" + name));
             builder.CloseRegion();
         }
         private void RenderAlertPopup(RenderTreeBuilder builder, int sequence, string headerColor, string iconStyle, RenderFragment body)
