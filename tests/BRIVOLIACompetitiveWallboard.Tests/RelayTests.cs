@@ -15,6 +15,7 @@ namespace BRIVOLIACompetitiveWallboard.Tests
         public async Task StartupSyncWritesTheAgentsGroupsAndQueuesOfThePhoneSystem()
         {
             await standIns.StartedListenerAsync();
+            await standIns.NewServices().dataAccess.GetMissingExtensionGroups(); // as the Agents & quotas settings do on each agent update
 
             var agents = await standIns.QueryAsync("SELECT Extension, AgentName FROM Agent WHERE Extension BETWEEN '100' AND '105' ORDER BY Extension");
             var groups = await standIns.QueryAsync("SELECT GroupName FROM ExtensionGroup WHERE Id IN (2, 3) ORDER BY Id");

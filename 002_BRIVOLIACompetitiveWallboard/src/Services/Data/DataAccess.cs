@@ -811,13 +811,41 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
             return extensionList;
         }
 
+        private async Task<List<string>> GetExtensionGroupIdList()
+        {
+            List<string> idList = new List<string>();
+            try
+            {
+                using (SqlConnection connection = new SqlConnection(_mySettings.ConnectionString))
+                {
+                    await connection.OpenAsync();
+                    using (SqlCommand cmd = new SqlCommand("SELECT [Id] FROM [ExtensionGroup] WITH(NOLOCK)", connection))
+                    {
+                        cmd.CommandTimeout = 0;
+                        using (SqlDataReader reader = await cmd.ExecuteReaderAsync())
+                        {
+                            while (await reader.ReadAsync())
+                            {
+                                idList.Add(reader["Id"].ToString());
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                _log.Error("Method: GetExtensionGroupIdList, ERROR: " + ex.Message);
+            }
+            return idList;
+        }
+
         public async Task GetMissingExtensionGroups()
         {
             List<Group> availableExtension = new List<Group>();
 
             try
             {
-                List<string> agentExtensionNumbersList = await GetWallboardExtensionGroupList();
+                List<string> agentExtensionNumbersList = await GetExtensionGroupIdList();
 
                 var groupLst = Task.Run(() => WallboardServiceLibrary.rsClient.GetExtensionGroups(3)).Result;
 
