@@ -724,9 +724,10 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
                     int total = 0;
                     if (dataReader1.HasRows)
                         total = Convert.ToInt32(dataReader1["CallsTotalCount"]);
+                    bool dayRowExists = dataReader1.HasRows;
                     await dataReader1.CloseAsync();
 
-                    if (total == 0)
+                    if (!dayRowExists)
                     {
                         using (SqlCommand cmd6 = new SqlCommand("INSERT INTO [CallLogHistoryDay]([Extension],[AgentName],[AgentCustomStatus],[Date]," +
                     "[CallsHoldCount],[CallsInternalCount],[CallsTotalCount],[CallsAnsweredCount],[CallsMissedCount],[CallsInboundCount]," +
@@ -809,9 +810,10 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
                         int total1 = 0;
                         if (dataReader2.HasRows)
                             total1 = Convert.ToInt32(dataReader2["CallsTotalCount"]);
+                        bool callLogDayRowExists = dataReader2.HasRows;
                         await dataReader2.CloseAsync();
 
-                        if (total1 == 0)
+                        if (!callLogDayRowExists)
                         {
                             using (SqlCommand cmd8 = new SqlCommand("INSERT INTO [CallLog_Day]([Extension],[AgentName],[AgentCustomStatus],[Date]," +
                         "[CallsHoldCount],[CallsInternalCount],[CallsTotalCount],[CallsAnsweredCount],[CallsMissedCount],[CallsInboundCount]," +
