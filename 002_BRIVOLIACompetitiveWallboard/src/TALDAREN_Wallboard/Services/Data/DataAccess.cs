@@ -299,7 +299,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
                 {
                     callIdParameterNames.Add("@HCallId" + index);
                 }
-                string callIdList = string.Join(",", callIdParameterNames);
+                string callIdList = callIdParameterNames.Count > 0 ? string.Join(",", callIdParameterNames) : "SELECT NULL WHERE 1 = 0";
 
                 void AddCallIdParameters(SqlCommand target)
                 {
