@@ -320,7 +320,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                             entry.EventType = line.Substring(32, 3);
                             if (line.Substring(37, 1) == "(")
                             {
-                                entry.Method = line.Substring(38, (a - 39));
+                                entry.Method = line.Substring(38, (a - 38));
                                 entry.Message = line.Substring(a + 2);
                             }
                             else
