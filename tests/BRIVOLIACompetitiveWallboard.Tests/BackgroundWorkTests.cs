@@ -68,6 +68,26 @@ UPDATE CallLogSummary SET PhoneStatus = 'Connected' WHERE Extension = '105';");
         }
     
         [Fact]
+        public async Task ShiftStartResetsTheDayCountersOnceADay()
+        {
+            var (settings, dataAccess, dbAccess) = standIns.NewServices();
+            var library = new WallboardServiceLibrary(settings, dataAccess, dbAccess);
+            const string fill = "IF NOT EXISTS (SELECT 1 FROM CallLogSummary WHERE Extension = '105') INSERT INTO CallLogSummary (Extension) VALUES ('105'); UPDATE CallLogSummary SET OutboundCallsDay = 3 WHERE Extension = '105'";
+            const string read = "SELECT OutboundCallsDay FROM CallLogSummary WHERE Extension = '105'";
+            settings.shiftStartlastUpdateDate = DateTime.Now.AddDays(-1);
+            settings.shiftEndlastUpdateDate = DateTime.Now;
+
+            await standIns.ExecuteAsync(fill);
+            await library.ShiftStartReset("00:00:00");
+            var afterFirst = (await standIns.QueryAsync(read)).Single()["OutboundCallsDay"];
+            await standIns.ExecuteAsync(fill);
+            await library.ShiftStartReset("00:00:00");
+            var afterSecond = (await standIns.QueryAsync(read)).Single()["OutboundCallsDay"];
+
+            Assert.Equal((0, 3), ((int)afterFirst, (int)afterSecond));
+        }
+
+        [Fact]
         public async Task StatisticsRefreshUpdatesTheQueueFiguresToo()
         {
             var (settings, dataAccess, dbAccess) = standIns.NewServices();

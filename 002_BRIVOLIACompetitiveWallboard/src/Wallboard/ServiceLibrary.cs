@@ -487,7 +487,7 @@ DELETE FROM CTE WHERE rn > 1;";
                     }
 
                     // Get the current date and time
-                    DateTime now = DateTime.Now;
+                    DateTime now = DateTime.UtcNow;
 
                     // Create a DateTime object for today with the provided time
                     DateTime today_st = new DateTime(now.Year, now.Month, now.Day, t_st.Hours, t_st.Minutes, 0);
@@ -778,7 +778,7 @@ DELETE FROM CTE WHERE rn > 1;";
         {
             try
             {
-                if (_mySettings.shiftStartlastUpdateDate.Month < DateTime.Now.Month)
+                if (_mySettings.shiftStartlastUpdateDate.Year * 12 + _mySettings.shiftStartlastUpdateDate.Month < DateTime.Now.Year * 12 + DateTime.Now.Month)
                 {
                     if (!string.IsNullOrEmpty(shiftsenable)) 
                     {
@@ -793,7 +793,7 @@ DELETE FROM CTE WHERE rn > 1;";
 
                 }
 
-                else if (_mySettings.shiftStartlastUpdateDate == DateTime.Now.Date)
+                else if (_mySettings.shiftStartlastUpdateDate.Date < DateTime.Now.Date)
                 {
                     if (!string.IsNullOrEmpty(shiftsenable)) 
                     {
@@ -835,7 +835,7 @@ DELETE FROM CTE WHERE rn > 1;";
             
             try
             {
-                if (_mySettings.shiftEndlastUpdateDate.Month < DateTime.Now.Month)
+                if (_mySettings.shiftEndlastUpdateDate.Year * 12 + _mySettings.shiftEndlastUpdateDate.Month < DateTime.Now.Year * 12 + DateTime.Now.Month)
                 {
                     string Shiftendtime1 = Convert.ToString(_mySettings.CallCountEndTime);
 
@@ -851,7 +851,7 @@ DELETE FROM CTE WHERE rn > 1;";
                         }
                     }
                 }
-                else if (_mySettings.shiftEndlastUpdateDate == DateTime.Now.Date)
+                else if (_mySettings.shiftEndlastUpdateDate.Date < DateTime.Now.Date)
                 {
                     string Shiftendtime2 = Convert.ToString(_mySettings.CallCountEndTime);
 
@@ -886,7 +886,7 @@ DELETE FROM CTE WHERE rn > 1;";
             
             try
             {
-                if (lastUpdateDate.Month < DateTime.Now.Month)
+                if (lastUpdateDate.Year * 12 + lastUpdateDate.Month < DateTime.Now.Year * 12 + DateTime.Now.Month)
                 {
                     lastUpdateDate = DateTime.Now;
                     var isMonthlyChange = await _dataAccess.ModifyCounters("Monthly");
