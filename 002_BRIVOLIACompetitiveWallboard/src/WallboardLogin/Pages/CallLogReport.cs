@@ -366,6 +366,8 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                             tableLayout2.AddCell(drs.Phone);
                             tableLayout2.AddCell(drs.Status);
                             tableLayout2.AddCell(drs.IsOutboundCall);
+                            tableLayout2.AddCell(Convert.ToString(drs.CallStart));
+                            tableLayout2.AddCell(Convert.ToString(drs.CallEnd));
                             tableLayout2.AddCell(drs.Duration);
                         }
                     }
@@ -373,6 +375,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
 
                     writer.CloseStream = false;
                     document.Close();
+                    fs.Close();
                     reg_state = 2;
                     filepathaurl = Downloadpath + "\\" + filename;
 
@@ -660,7 +663,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                 {
                     for (int i = 0; i < tbl.Columns.Count; i++)
                     {
-                        objStreamWriter.Write(tbl.Columns[i].ToString().ToUpper() + ",\t");
+                        objStreamWriter.Write(tbl.Columns[i].ToString().ToUpper() + "\t");
                     }
 
                     objStreamWriter.WriteLine();
