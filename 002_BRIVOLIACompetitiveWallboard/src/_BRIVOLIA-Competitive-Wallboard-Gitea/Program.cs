@@ -55,7 +55,7 @@ namespace _BRIVOLIA_Competitive_Wallboard
             }
             catch { }
 
-            if (intIsLoggingOn == 0)
+            if (intIsLoggingOn == 1)
             {
                 var sqlServerSinkOptions = new Serilog.Sinks.MSSqlServer.MSSqlServerSinkOptions
                 {
