@@ -10,7 +10,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
 
     [Layout(typeof(MainLayout))]
     [Route("/AgentGrid")]
-    public class AgentGrid : ComponentBase
+    public class AgentGrid : ComponentBase, IDisposable
     {
         private System.Timers.Timer queuestimer;
         [Inject] private IJSRuntime JsRuntime { get; set; }
@@ -68,6 +68,12 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
             {
 
             }
+        }
+
+        public void Dispose()
+        {
+            queuestimer?.Stop();
+            queuestimer?.Dispose();
         }
 
         public List<AgentData> GetAllAgentData(string filterList)
@@ -400,9 +406,9 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                 case "InboundQuota Month": __builder.AddMarkupContent(59, "<th>Month</th>"); break;
                 case "AverageLength Inbound": __builder.AddMarkupContent(60, "<th>Inbound</th>"); break;
                 case "AverageLength Outbound": __builder.AddMarkupContent(61, "<th>Outbound</th>"); break;
-                case "TalkTime Day": __builder.AddMarkupContent(62, "<th>Day</th>"); break;
-                case "TalkTime Week": __builder.AddMarkupContent(63, "<th>Week</th>"); break;
-                case "TalkTime Month": __builder.AddMarkupContent(64, "<th>Month</th>"); break;
+                case "TalkTime Day": __builder.AddMarkupContent(62, "<th>Inbound</th>"); break;
+                case "TalkTime Week": __builder.AddMarkupContent(63, "<th>Outbound</th>"); break;
+                case "TalkTime Month": __builder.AddMarkupContent(64, "<th>Total</th>"); break;
                 case "Percentage Inbound": __builder.AddMarkupContent(65, "<th>Inbound</th>"); break;
                 case "Percentage Outbound": __builder.AddMarkupContent(66, "<th>Outbound</th>"); break;
                 case "TotalCalls Inbound": __builder.AddMarkupContent(67, "<th>Inbound</th>"); break;
