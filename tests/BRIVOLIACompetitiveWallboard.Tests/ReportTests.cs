@@ -70,8 +70,10 @@ namespace BRIVOLIACompetitiveWallboard.Tests
             using var context = new PageContext(standIns, await standIns.StartedListenerAsync());
 
             var page = await AppliedReportAsync<AgentStatusReportGrid>(context);
+            var opened = context.Render<AgentStatusReportGrid>(); // today's periods, with the dates the page starts with
 
             page.WaitForAssertion(() => Assert.Contains(Rows(page), r => r["Extension"] == "101" && r["Agent Name"] == "Bruno Keller" && r["BRIVOLIA Status"] == "Away"), TimeSpan.FromSeconds(10));
+            opened.WaitForAssertion(() => Assert.Contains(Rows(opened), r => r["Extension"] == "101" && r["BRIVOLIA Status"] == "Away"), TimeSpan.FromSeconds(10));
         }
 
         [Fact]

@@ -26,7 +26,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
         private bool AutoCollapseDetailRow { get; set; }
         private List<AllTimeZones> timeZones = new List<AllTimeZones>();
         private AllTimeZones selectedTimeZone = new AllTimeZones();
-        private DateTime startDate { get; set; } = DateTime.Now;
+        private DateTime startDate { get; set; } = DateTime.Today;
         private DateTime endDate { get; set; } = DateTime.Now;
         private bool ExportSelectedRowsOnly { get; set; }
         private TimeZoneInfo serverTimeZone;

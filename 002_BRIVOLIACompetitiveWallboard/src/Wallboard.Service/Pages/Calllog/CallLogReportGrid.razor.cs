@@ -33,7 +33,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
         private readonly ILogger _log = Log.ForContext<CallLogReportGrid>();
         private List<AllTimeZones> timeZones = new();
         private AllTimeZones AllTimeZones = new();
-        private DateTime startDate { get; set; } = DateTime.Now;
+        private DateTime startDate { get; set; } = DateTime.Today;
         private DateTime endDate { get; set; } = DateTime.Now;
         [Inject] private Blazored.SessionStorage.ISessionStorageService sessionStorage { get; set; }
         [Inject] private NavigationManager _NavManager { get; set; }

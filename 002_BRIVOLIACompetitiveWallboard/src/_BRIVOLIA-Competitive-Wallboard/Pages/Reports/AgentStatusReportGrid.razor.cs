@@ -36,7 +36,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
         private bool AutoCollapseDetailRow { get; set; } = false!;
         private DateTime DateTimeValue { get; set; } = DateTime.Now;
 
-        private DateTime startDate { get; set; } = DateTime.Now;
+        private DateTime startDate { get; set; } = DateTime.Today;
         private DateTime endDate { get; set; } = DateTime.Now;
 
         private string extSelected = null;
