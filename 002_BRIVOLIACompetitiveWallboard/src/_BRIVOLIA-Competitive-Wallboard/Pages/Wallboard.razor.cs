@@ -1537,8 +1537,8 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                     {
                         RefreshIntervalEnable = true;
                     });
-                    await hubConnection.StartAsync();
                     InitTimer();
+                    await hubConnection.StartAsync();
                 }
                 else
                 {
@@ -1546,8 +1546,9 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                 }
                 await base.OnAfterRenderAsync(firstRender);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _log.Error("Page: Wallboard.razor.cs; Method:OnAfterRenderAsync() : " + ex.Message);
             }
         }
 
