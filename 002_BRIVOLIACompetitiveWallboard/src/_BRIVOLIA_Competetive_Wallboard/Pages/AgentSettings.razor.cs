@@ -371,7 +371,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                 GetGroupMessage();
                 AuthenticationState authenticationState = await AuthenticationStateProvider.GetAuthenticationStateAsync();
                 Login = authenticationState.User;
-                var LoginExtension = Login.Identity.Name.Substring(0, Login.Identity.Name.IndexOf(" ")).ToString();
+                var LoginExtension = Login.Identity.Name.IndexOf(" ") >= 0 ? Login.Identity.Name.Substring(0, Login.Identity.Name.IndexOf(" ")).ToString() : Login.Identity.Name;
 
                 string[] GroupListData = _mySettings.VisibleExtensionGroupList.Split(',');
                 var GroupList = new List<string>();
@@ -421,6 +421,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                 try
                 {
                     GroupMessage = await _dataAccess.GetGroupMessage(groupName);
+                    await InvokeAsync(StateHasChanged);
                 }
                 catch (Exception ex)
                 {
@@ -561,6 +562,11 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
             foreach (var log in logs)
             {
                 fileNameInfo.Add((Path.GetFileName(log)));
+                string ext = Path.GetExtension(log).ToLowerInvariant();
+                if (ext != ".png" && ext != ".jpg" && ext != ".jpeg" && ext != ".gif" && ext != ".bmp")
+                {
+                    continue;
+                }
                 string filepath = Path.GetFileName(log).Safe();
                 string destinationFile = Path.Combine(wwwRootPath, filepath).Safe();
                 File.Copy(log, destinationFile, true);
