@@ -26,7 +26,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Authentication
                     new Claim(ClaimTypes.Name, userSession.UserName),
                     new Claim(ClaimTypes.Role, userSession.Role),
                     new Claim(ClaimTypes.Expired, userSession.Expired),
-                }));
+                }, "CustomAuth"));
             }
             else
             {
