@@ -82,7 +82,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                 // Check if user should see the changelog
                 bool shouldShow = await _changelogService.ShouldShowChangelogAsync(userExtension, currentVersion);
 
-                if (shouldShow)
+                if (shouldShow && changelogDialogRef != null)
                 {
                     var changelog = _changelogService.GetCurrentChangelog();
 
@@ -242,7 +242,8 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                     }
                 }
 
-                if (versionParts1.Count() > 1 && versionParts2.Count() > 1)
+                if (versionParts1.Count() > 1 && versionParts2.Count() > 1
+                    && Convert.ToInt32(versionParts2[0]) == Convert.ToInt32(versionParts1[0]))
                 {
                     if (Convert.ToInt32(versionParts2[1]) <= Convert.ToInt32(versionParts1[1]))
                     {
@@ -254,7 +255,9 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                     }
                 }
 
-                if (versionParts1.Count() > 2 && versionParts2.Count() > 2)
+                if (versionParts1.Count() > 2 && versionParts2.Count() > 2
+                    && Convert.ToInt32(versionParts2[0]) == Convert.ToInt32(versionParts1[0])
+                    && Convert.ToInt32(versionParts2[1]) == Convert.ToInt32(versionParts1[1]))
                 {
                     if (Convert.ToInt32(versionParts2[2]) <= Convert.ToInt32(versionParts1[2]))
                     {
