@@ -908,7 +908,9 @@ namespace PrireDor.Shared
                 if (jwtResponse.ToLower() != "unauthorized")
                 {
 
-                    string json = BuildJsonParameterList(new List<string>() { "extNumber", extNumber, "fileName", fileName });
+                    string encodedFileName = EncodeBase64UTF8(fileName);
+
+                    string json = BuildJsonParameterList(new List<string>() { "extNumber", extNumber, "fileName", encodedFileName });
 
                     var path = "GetRecording/" + json;
 
