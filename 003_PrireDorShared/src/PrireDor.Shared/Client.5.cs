@@ -306,9 +306,9 @@ namespace PrireDor.Shared
             foreach (string param in parameters)
             {
                 if (cnt % 2 != 0)
-                    paramList.Append("'" + param + "': ");
+                    paramList.Append("'" + EscapeParam(param) + "': ");
                 else
-                    paramList.Append("'" + param + "', ");
+                    paramList.Append("'" + EscapeParam(param) + "', ");
                 cnt++;
             }
             paramList.Append("}");
@@ -319,6 +319,11 @@ namespace PrireDor.Shared
             json = json.Remove(indexLastComma, 1).Insert(indexLastComma, string.Empty);
 
             return json;
+        }
+
+        private static string EscapeParam(string value)
+        {
+            return (value ?? string.Empty).Replace("\\", "\\\\").Replace("'", "\\'");
         }
 
         #endregion
