@@ -681,7 +681,7 @@ namespace PrireDor.Shared
                 if (jwtResponse.ToLower() != "unauthorized")
                 {                  
                   
-                    string path = $"tables/aidata/{currentMaxId}/{limitGet}";
+                    string path = $"tables/aidata/{currentMaxId ?? Guid.Empty}/{limitGet}";
 
                     var response = await restClient.GetAsync(path);                    
 
