@@ -84,6 +84,7 @@ namespace PrireDor.Shared
             catch (Exception er)
             {
                 (_log ?? Serilog.Log.Logger).Error("Client: {err}", er.Message);
+                throw;
             }
         }
 
