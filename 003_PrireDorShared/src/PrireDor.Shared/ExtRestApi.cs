@@ -20,11 +20,13 @@ namespace PrireDor.Shared
                 catch (TaskCanceledException e)
                 {
                     System.Console.WriteLine("ERROR: " + e.ToString());
+                    throw;
                 }
             }
             catch (System.Exception ex)
             {
                 System.Console.WriteLine(ex.ToString());
+                throw;
             }
             return response;
         }
