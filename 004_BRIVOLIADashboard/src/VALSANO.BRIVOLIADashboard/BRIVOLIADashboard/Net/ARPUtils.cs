@@ -49,7 +49,7 @@ namespace LanvoLix.Common.Net
         public string GetIP(string mac)
         {
             string result = string.Empty;
-            mac = mac.Replace("-", "");
+            mac = mac.Replace("-", "").ToUpperInvariant();
             var rVal = from r in GetArpTable(mac) where r.MAC == mac select r;
             return rVal.Where(r => r.MAC == mac).FirstOrDefault()?.IP;
         }
