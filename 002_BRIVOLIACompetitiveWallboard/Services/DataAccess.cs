@@ -721,9 +721,6 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
                     cmd5.CommandTimeout = 0;
                     var dataReader1 = await cmd5.ExecuteReaderAsync();
                     dataReader1.Read();
-                    int total = 0;
-                    if (dataReader1.HasRows)
-                        total = Convert.ToInt32(dataReader1["CallsTotalCount"]);
                     bool dayRowExists = dataReader1.HasRows;
                     await dataReader1.CloseAsync();
 
@@ -807,9 +804,6 @@ namespace _BRIVOLIA_Competitive_Wallboard.Services
                         cmd7.CommandTimeout = 0;
                         var dataReader2 = await cmd7.ExecuteReaderAsync();
                         dataReader2.Read();
-                        int total1 = 0;
-                        if (dataReader2.HasRows)
-                            total1 = Convert.ToInt32(dataReader2["CallsTotalCount"]);
                         bool callLogDayRowExists = dataReader2.HasRows;
                         await dataReader2.CloseAsync();
 
