@@ -867,8 +867,6 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                         using (FileStream fs = File.Create(path))
                         {
                             await stream.CopyToAsync(fs);
-                            stream.Close();
-                            fs.Close();
                         }
                     }
                     catch
