@@ -267,7 +267,7 @@ namespace PrireDor.Shared
                 if (jwtResponse.ToLower() != "unauthorized")
                 {
                     var uRIEncodedPassword = Uri.EscapeDataString(password);
-                    var path = $"ValidatePassword/{userName}/{uRIEncodedPassword}/{passwordType}";
+                    var path = $"ValidatePassword/{Uri.EscapeDataString(userName)}/{uRIEncodedPassword}/{passwordType}";
 
                     var response = await restClient.GetAsync(path);
 
@@ -560,7 +560,7 @@ namespace PrireDor.Shared
                 var jwtResponse = await RefreshToken();
                 if (jwtResponse.ToLower() != "unauthorized")
                 {
-                    var path = $"GetExtensionByNumber/" + extNumber;
+                    var path = $"GetExtensionByNumber/" + Uri.EscapeDataString(extNumber);
 
                     var response = await restClient.GetAsync(path);
 
