@@ -6,8 +6,8 @@ namespace PrireDor.Models.Table
 	{
 		[Key]
 		public int idpromptlang { get; set; }
-		public char langcode { get; set; }
-		public char culturecode { get; set; }
+		public string langcode { get; set; }
+		public string culturecode { get; set; }
 		public int promptsettype { get; set; }
 		public string promptsetname { get; set; }
 		public bool usealtnumber { get; set; }
