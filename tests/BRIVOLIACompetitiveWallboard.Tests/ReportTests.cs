@@ -74,6 +74,8 @@ namespace BRIVOLIACompetitiveWallboard.Tests
 
             page.WaitForAssertion(() => Assert.Contains(Rows(page), r => r["Extension"] == "101" && r["Agent Name"] == "Bruno Keller" && r["BRIVOLIA Status"] == "Away"), TimeSpan.FromSeconds(10));
             opened.WaitForAssertion(() => Assert.Contains(Rows(opened), r => r["Extension"] == "101" && r["BRIVOLIA Status"] == "Away"), TimeSpan.FromSeconds(10));
+            var older = context.Render<AgentStatusReport>(); // the older page, /AgentStatusReport: the last 30 days
+            older.WaitForAssertion(() => Assert.Contains(Rows(older), r => r["Extension"] == "101" && r["BRIVOLIA Status"] == "Away"), TimeSpan.FromSeconds(10));
         }
 
         [Fact]
