@@ -162,7 +162,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                         item.TotalCallsInbound = reader["TotalCallsInbound"].ToString();
                         item.TotalCallsOutbound = reader["TotalCallsOutbound"].ToString();
                         item.idleTimetoday = Convert.ToDecimal(reader["idleTimetoday"]);
-                        var result = Convert.ToDateTime(reader["LastCallEnd"]);
+                        var result = reader["LastCallEnd"] is DateTimeOffset lastCallEnd ? lastCallEnd.LocalDateTime : DateTime.Now;
                         var idletime = (DateTime.Now.Subtract(result)).TotalSeconds;
                         item.idleTimeCurrent = Convert.ToDecimal(idletime);
                         item.InboundPercentage = reader["InboundPercentage"].ToString();
@@ -170,7 +170,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
                         item.PhoneStatus = reader["PhoneStatus"].ToString();
                         item.PresenceStatus = reader["Presence"].ToString();
                         var time = reader["PresenceChangeTime"];
-                        var res = Convert.ToDateTime(time);
+                        var res = time is DateTimeOffset changed ? changed.LocalDateTime : DateTime.Now;
                         var date2 = Convert.ToDateTime(res);
                         item.PresenceTime = Convert.ToDecimal((DateTime.Now.Subtract(date2)).TotalSeconds.ToString());
                         list.Add(item);
@@ -180,7 +180,7 @@ namespace _BRIVOLIA_Competitive_Wallboard.Pages
             }
             catch (Exception ex)
             {
-
+                Serilog.Log.Error("Page: AgentGrid.cs; Method:GetAllAgentData() : " + ex.Message);
             }
             return list;
         }

@@ -121,6 +121,26 @@ namespace BRIVOLIACompetitiveWallboard.Tests
         }
 
         [Fact]
+        public async Task OlderAgentGridListsTheAgentsOfTheDefaultGroup()
+        {
+            var (_, dataAccess, _) = standIns.NewServices();
+            MySettings.ConnectionString = standIns.ConnectionString; // as Program sets it for the older pages
+            try
+            {
+                await dataAccess.InsertGroupData("__DEFAULT__", 99); // the phone system's group of every extension
+                await dataAccess.InsertAgentInfo("950", "Grid Agent", "Available", "#ffffff", 99, "__DEFAULT__");
+
+                var agents = new AgentGrid().GetAllAgentData("");
+
+                Assert.Contains(agents, a => a.Extension == "950" && a.AgentName == "Grid Agent");
+            }
+            finally
+            {
+                await standIns.ExecuteAsync("DELETE FROM AgentStatus WHERE GroupName = '__DEFAULT__'; DELETE FROM ExtensionGroup WHERE GroupName = '__DEFAULT__'");
+            }
+        }
+
+        [Fact]
         public async Task APageOfItsOwnRendersInsideTheLayout()
         {
             using var context = await NewContextAsync();
